@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace zaltanix.game.ui
+{
+    /// <summary>
+    /// Empty behaviour with no members yet.
+    /// </summary>
+    public class RemoveItemSlotWidget : MonoBehaviour
+    {
+        
+
+
+
+    }
+}

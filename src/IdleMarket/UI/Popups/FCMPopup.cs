@@ -1,0 +1,237 @@
+using System;
+using Zaltanix.IdleMarket.UI.Buttons;
+using Zaltanix.IdleMarket.UI.Utilities;
+using zaltanix.video;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+using Zenject;
+using zaltanix;
+using zaltanix.game.ui;
+using UnityEngine.Networking;
+using TMPro;
+using UnityEngine.SceneManagement;
+using Zaltanix.IdleMarket.Saves;
+using Zaltanix.IdleMarket.Market;
+using Zaltanix.IdleMarket.Quests;
+using zaltanix.coreserver.controllers;
+using zaltanix.coreserver.calls.quests;
+using Zaltanix.Core.Game.AssetsProviders;
+using Zaltanix.Core.Game.Systems.Localization;
+
+namespace Zaltanix.IdleMarket.UI.Popups
+{
+    public class FCMPopup : MarketPopup
+    {
+        public GameObject mPopupNotice;
+        public Toggle mToggle;
+        public Button mCommitBtn;
+        public Button mUserBtn;
+        public Button mPrivacyBtn;
+        public Text mNameLabel;
+        public Text mIdNumLabel;
+
+        public GameObject mUserPopup;
+        public GameObject mPrivacyPopup;
+
+        public SplashScreen mSplashScreen;
+        public void Awake()
+        {
+            mCommitBtn.onClick.AddListener(OnCommit);
+            mUserBtn.onClick.AddListener(OnUserPopup);
+            mPrivacyBtn.onClick.AddListener(OnPrivacy);
+        }
+        public void OnUserPopup()
+        {
+            mUserPopup.SetActive(true);
+        }
+        public void OnPrivacy()
+        {
+            mPrivacyPopup.SetActive(true);
+        }
+        public void OnCommit()
+        {
+            string name = mNameLabel.text.ToString();
+            if (name == "" || name == null)
+            {
+                mPopupNotice.GetComponent<PopupNotice>().OnShow("姓名不能为空");
+                return;
+            }
+            string idNum = mIdNumLabel.text.ToString();
+            if (idNum.Length == 18)
+            {
+                try
+                {
+                    Resolution(idNum);
+                }
+                catch (FormatException)
+                {
+                    mPopupNotice.GetComponent<PopupNotice>().OnShow("您的身份证号不码合法");
+                }
+            }
+            else
+            {
+                mPopupNotice.GetComponent<PopupNotice>().OnShow("身份证验证不通过，原因：身份证位数不够！");
+            }
+        }
+        private void Resolution(string ID)
+        {
+            int n1 = int.Parse(ID.Substring(0, 1)) * 7;
+            int n2 = int.Parse(ID.Substring(1, 1)) * 9;
+            int n3 = int.Parse(ID.Substring(2, 1)) * 10;
+            int n4 = int.Parse(ID.Substring(3, 1)) * 5;
+            int n5 = int.Parse(ID.Substring(4, 1)) * 8;
+            int n6 = int.Parse(ID.Substring(5, 1)) * 4;
+            int n7 = int.Parse(ID.Substring(6, 1)) * 2;
+            int n8 = int.Parse(ID.Substring(7, 1)) * 1;
+            int n9 = int.Parse(ID.Substring(8, 1)) * 6;
+            int n10 = int.Parse(ID.Substring(9, 1)) * 3;
+            int n11 = int.Parse(ID.Substring(10, 1)) * 7;
+            int n12 = int.Parse(ID.Substring(11, 1)) * 9;
+            int n13 = int.Parse(ID.Substring(12, 1)) * 10;
+            int n14 = int.Parse(ID.Substring(13, 1)) * 5;
+            int n15 = int.Parse(ID.Substring(14, 1)) * 8;
+            int n16 = int.Parse(ID.Substring(15, 1)) * 4;
+            int n17 = int.Parse(ID.Substring(16, 1)) * 2;
+            int n18 = n1 + n2 + n3 + n4 + n5 + n6 + n7 + n8 + n9 + n10 + n11 + n12 + n13 + n14 + n15 + n16 + n17;
+            Judge(n18, ID.Substring(17, 1));
+        }
+        private void Judge(int allNum, string LastNum)
+        {
+            bool bol = false;
+            int n18 = allNum % 11;//对11求余数
+            if (n18 == 0)
+            {
+                if (int.Parse(LastNum) == 1)
+                {
+                    bol = true;
+                }
+                else
+                {
+                    bol = false;
+                }
+            }
+            if (n18 == 1)
+            {
+                if (int.Parse(LastNum) == 0)
+                {
+                    bol = true;
+                }
+                else
+                {
+                    bol = false;
+                }
+            }
+            if (n18 == 2)
+            {
+                Debug.Log("最后一位数是X");
+                if (LastNum.ToLower() != "x")
+                {
+                    bol = false;
+                }
+                else
+                {
+                    bol = true;
+                }
+            }
+            if (n18 == 3)
+            {
+                if (int.Parse(LastNum) == 9)
+                {
+                    bol = true;
+                }
+                else
+                {
+                    bol = false;
+                }
+            }
+            if (n18 == 4)
+            {
+                if (int.Parse(LastNum) == 8)
+                {
+                    bol = true;
+                }
+                else
+                {
+                    bol = false;
+                }
+            }
+            if (n18 == 5)
+            {
+                if (int.Parse(LastNum) == 7)
+                {
+                    bol = true;
+                }
+                else
+                {
+                    bol = false;
+                }
+            }
+            if (n18 == 6)
+            {
+                if (int.Parse(LastNum) == 6)
+                {
+                    bol = true;
+                }
+                else
+                {
+                    bol = false;
+                }
+            }
+            if (n18 == 7)
+            {
+                if (int.Parse(LastNum) == 5)
+                {
+                    bol = true;
+                }
+                else
+                {
+                    bol = false;
+                }
+            }
+            if (n18 == 8)
+            {
+                if (int.Parse(LastNum) == 4)
+                {
+                    bol = true;
+                }
+                else
+                {
+                    bol = false;
+                }
+            }
+            if (n18 == 9)
+            {
+                if (int.Parse(LastNum) == 3)
+                {
+                    bol = true;
+                }
+                else
+                {
+                    bol = false;
+                }
+            }
+            if (n18 == 10)
+            {
+                if (int.Parse(LastNum) == 2)
+                {
+                    bol = true;
+                }
+                else
+                {
+                    bol = false;
+                }
+            }
+            if (bol == true)
+            {
+                mPopupNotice.GetComponent<PopupNotice>().OnShow("身份验证成功");
+                this.gameObject.SetActive(false);
+                mSplashScreen.OnPrivacySuc();
+            }
+            else
+            {
+                mPopupNotice.GetComponent<PopupNotice>().OnShow("您的身份证号不码合法");
+            }
+        }
+    }
+}
