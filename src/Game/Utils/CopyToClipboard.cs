@@ -29,6 +29,8 @@ namespace Zaltanix.Game.Utils
             {
                 label = _textMeshProLabel.text;
             }
+
+            GUIUtility.systemCopyBuffer = label;
         }
     }
 }
