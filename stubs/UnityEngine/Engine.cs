@@ -41,6 +41,8 @@ namespace UnityEngine
         private static string _buildingScene;
         internal static readonly List<string> GuiLines = new List<string>();
         internal static string GuiClick;
+        internal static string GuiTypedName;
+        internal static string GuiTypedText;
 
         /// <summary>Everything logged, in order: "[Warning] text".</summary>
         public static readonly List<string> Logs = new List<string>();
@@ -117,7 +119,7 @@ namespace UnityEngine
             return clicked;
         }
 
-        /// <summary>Types into the active text label of that name.</summary>
+        /// <summary>Types into the active text label of that name, else into the IMGUI text field of that control name.</summary>
         public static bool TypeText(string name, string text)
         {
             foreach (GameObject go in LiveObjects(false))
@@ -127,7 +129,12 @@ namespace UnityEngine
                     return true;
                 }
             }
-            return false;
+            GuiTypedName = name;
+            GuiTypedText = text;
+            RunGui();
+            bool typed = GuiTypedName == null;
+            GuiTypedName = null;
+            return typed;
         }
 
         /// <summary>The renderer's stand-in: each active object, indented under its parent, with its texts.</summary>
@@ -179,7 +186,7 @@ namespace UnityEngine
             DestroyNow(_roots.ToList());
         }
 
-        /// <summary>Destroys every object, scene, coroutine, tween and stored setting of the run.</summary>
+        /// <summary>Destroys every object, scene, coroutine and tween of the run; settings are read again from their file.</summary>
         public static void Reset()
         {
             foreach (GameObject root in _roots.ToList())
@@ -193,6 +200,7 @@ namespace UnityEngine
             _buildingScene = null;
             GuiLines.Clear();
             GuiClick = null;
+            GuiTypedName = null;
             Logs.Clear();
             Time.deltaTime = 0;
             Time.time = 0;
@@ -265,6 +273,7 @@ namespace UnityEngine
         private static void RunGui()
         {
             GuiLines.Clear();
+            GUI.NextControlName = null;
             foreach (MonoBehaviour mb in RunningBehaviours())
             {
                 if (IsRunning(mb)) Send(mb, "OnGUI");
@@ -272,7 +281,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the parameterless method of that name, declared at any level; an exception is logged, as Unity does.</summary>
-        internal static void Send(MonoBehaviour mb, string message)
+        internal static bool Send(MonoBehaviour mb, string message)
         {
             Type type = mb.GetType();
             if (!_messages.TryGetValue((type, message), out MethodInfo method))
@@ -283,7 +292,7 @@ namespace UnityEngine
                 }
                 _messages[(type, message)] = method;
             }
-            if (method == null) return;
+            if (method == null) return false;
             try
             {
                 method.Invoke(mb, null);
@@ -292,6 +301,7 @@ namespace UnityEngine
             {
                 Log(LogType.Exception, $"{mb.GetType().Name}.{message}: {e.InnerException}");
             }
+            return true;
         }
 
         private static void Wake(MonoBehaviour mb)

@@ -63,11 +63,31 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
 
+        /// <summary>Calls the parameterless method of that name on every script of this object.</summary>
+        public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
+            {
+                received |= Engine.Send(mb, methodName);
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Engine.Log(LogType.Error, $"SendMessage {methodName} has no receiver!");
+            }
+        }
+
         /// <summary>What the renderer's stand-in prints beside the object's name (Engine.Look).</summary>
         internal virtual string Describe() => null;
 
         /// <summary>Takes the text the player types into this label (Engine.Type).</summary>
         internal virtual bool TakeText(string text) => false;
+    }
+
+    public enum SendMessageOptions
+    {
+        RequireReceiver,
+        DontRequireReceiver,
     }
 
     public class Behaviour : Component

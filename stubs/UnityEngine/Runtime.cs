@@ -164,6 +164,18 @@ namespace UnityEngine
     {
     }
 
+    public class AudioClip : Object
+    {
+    }
+
+    /// <summary>Keeps the names of the clips it played (no sound device here).</summary>
+    public class AudioSource : Behaviour
+    {
+        public readonly List<string> Played = new List<string>();
+
+        public void PlayOneShot(AudioClip clip) => Played.Add(clip.name);
+    }
+
     /// <summary>
     /// Loads from the Resources folder copied beside the program: a .prefab file is an empty
     /// GameObject asset, an image a Sprite, any other file a TextAsset. Assets the host adds in code
@@ -207,6 +219,7 @@ namespace UnityEngine
             {
                 ".prefab" => new GameObject(name, true),
                 ".png" or ".jpg" => new Sprite { name = name },
+                ".wav" or ".ogg" => new AudioClip { name = name },
                 _ => new TextAsset { name = name, text = File.ReadAllText(file) },
             };
             _loaded[path] = asset;
@@ -334,7 +347,41 @@ namespace UnityEngine
 
         public static void Label(string text) => Draw(text);
 
+        /// <summary>Returns the text typed into it (Engine.TypeText with its control name), else the text given.</summary>
+        public static string TextField(string text, params GUILayoutOption[] options)
+        {
+            string name = GUI.NextControlName;
+            GUI.NextControlName = null;
+            if (name != null && Engine.GuiTypedName == name)
+            {
+                Engine.GuiTypedName = null;
+                text = Engine.GuiTypedText;
+            }
+            Draw($"{name}: [{text}]");
+            return text;
+        }
+
+        /// <summary>A tap on its label flips it.</summary>
+        public static bool Toggle(bool value, string text, params GUILayoutOption[] options)
+        {
+            if (Engine.GuiClick == text)
+            {
+                Engine.GuiClick = null;
+                value = !value;
+            }
+            Draw($"[{(value ? "x" : " ")}] {text}");
+            return value;
+        }
+
         public static void Box(string text) => Draw($"|{text}|");
+    }
+
+    public static class GUI
+    {
+        internal static string NextControlName;
+
+        /// <summary>Names the next control drawn, so the player can type into it by that name.</summary>
+        public static void SetNextControlName(string name) => NextControlName = name;
     }
 
     public static class GUIUtility

@@ -50,6 +50,8 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => new Scene(_active);
 
+        public static Scene GetSceneByName(string name) => new Scene(name);
+
         public static bool SetActiveScene(Scene scene)
         {
             if (!_loaded.Contains(scene.name)) return false;
