@@ -26,6 +26,8 @@ namespace IdleMarket.Example
 
             Scenes.Register();
             SceneManager.LoadScene(0);
+            SceneManager.LoadScene(1, LoadSceneMode.Additive);
+            SceneManager.SetActiveScene(SceneManager.GetSceneByName(Scenes.MARKET));
             Engine.RunFrame(0);
 
             string line;

@@ -91,6 +91,7 @@ namespace zaltanix.corebase
     {
         public string APP_VERSION = "1.0.0";
         public string URL_GOOGLE_PLAY = "market://details?id=com.zaltanix.idlemarket";
+        public bool ASK_FOR_REVIEW_ON_SHOP_BUILD = true;
     }
 
     public class Item

@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -44,6 +45,9 @@ namespace UnityEngine
 
         public override string ToString() => name;
 
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            Engine.LiveObjects(false).SelectMany(go => go.components).OfType<T>().ToArray();
+
         internal Object ShallowCopy() => (Object)MemberwiseClone();
     }
 
@@ -56,6 +60,8 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
+
+        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
 

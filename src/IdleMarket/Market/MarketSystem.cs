@@ -201,12 +201,12 @@ namespace Zaltanix.IdleMarket.Market
             _view.Init(model);
 
             // The multiplier is rebuilt from 1 on each Init, so repeated Init calls do not
-            // compound it. Each step multiplies the current evolution's multiplier, not step i's.
-            // For example, evolution 3 with multiplier 2 gives 8.
+            // compound it. Each evolution reached multiplies in its own multiplier: evolution 2
+            // with multipliers 2 and 3 for levels 1 and 2 gives 6.
             _model.evolutionMultiplier = 1;
             for (int i = 0; i < _model.evolution; i++)
             {
-                _model.evolutionMultiplier *= _marketStaticModel.GetMarketEvolutionFor(_model.evolution).multiplier;
+                _model.evolutionMultiplier *= _marketStaticModel.GetMarketEvolutionFor(i + 1).multiplier;
             }
            
             _questController.Init(this, GameDynamicModel);
@@ -628,13 +628,10 @@ namespace Zaltanix.IdleMarket.Market
             double money = PeopleSystem.GetValueFor(peopleId);
 
 
+            // AddMoneyAmount also adds this money to REACH_MONEY.
             AddMoneyAmount(money);
             var position = PeopleSystem.GetWorldPosition(peopleId);
             VisualFeedback.ShowMoneyFeedback(money, position);
-
-            // AddMoneyAmount already adds this money to REACH_MONEY, so per-customer money is
-            // counted into the statistic twice.
-            AddToStatistic("REACH_MONEY", money);
         }
 
         public void AddMoneyAmount(double money)
@@ -937,13 +934,11 @@ namespace Zaltanix.IdleMarket.Market
                 // And simulate exact amount of units produced while manager time finished
                 if (timeToSimulateNoVideoMultiplayer == 0)
                 {
-                    // With no boosted post-manager time, the plain segment is passed videoActive =
-                    // true. That is the opposite of the pattern used for the manager span above.
-                    earnedMoney += CalculateProduction(timeToSimulateWithoutManager, effectiveClientsLeftNoVideo, true);
+                    earnedMoney += CalculateProduction(timeToSimulateWithoutManager, effectiveClientsLeftNoVideo);
                 }
                 else if (timeToSimulateWithoutManager == 0)
                 {
-                    earnedMoney += CalculateProduction(timeToSimulateNoVideoMultiplayer, effectiveClientsLeftNoVideo);
+                    earnedMoney += CalculateProduction(timeToSimulateNoVideoMultiplayer, effectiveClientsLeftNoVideo, true);
 
                 }
                 else
@@ -1371,7 +1366,7 @@ namespace Zaltanix.IdleMarket.Market
         /// <summary>
         /// Missing HIRE_EMPLOYEES_ statistics default to 1, not to defaultValue.
         /// </summary>
-        public double GetStatistic(string statName, double defaultValue)
+        public double GetStatistic(string statName, double defaultValue = 0)
         {
             if (_model.statistics.ContainsKey(statName))
             {

@@ -1,4 +1,6 @@
 using UnityEngine;
+using Zaltanix.Core.Game.Audio;
+using Zenject;
 
 namespace Zaltanix.IdleMarket.Utils
 {
@@ -10,6 +12,9 @@ namespace Zaltanix.IdleMarket.Utils
     {
         [SerializeField]
         private ParticleSystem[] _particles;
+
+        [Inject]
+        private AudioSystem _audioSystem;
 
         public void PlayParticle(int index)
         {
@@ -40,6 +45,7 @@ namespace Zaltanix.IdleMarket.Utils
 
         public void PlaySound(string soundName)
         {
+            _audioSystem.Play(soundName);
         }
     }    
 }

@@ -455,6 +455,7 @@ namespace Zaltanix.IdleMarket.VIP
             CallFactory.Create<CallVIPGemsClaim>().Call(onSuccess: a =>
                 {
                     var amount = personController.GetModel().rewardVIPGems;
+                    MarketSystem.AddGems(amount);
                     SendGemsAddedAnalytic(amount);
                     UiSystem.Effects.ShowGemsExplosion();
                     UiSystem.Effects.AddGemsAnimated(amount, personController.view.VisualWorldPosition);

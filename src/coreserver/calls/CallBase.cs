@@ -34,6 +34,11 @@ namespace zaltanix.coreserver.calls
         {
         }
 
+        /// <summary>Runs on an OK reply, once its values are read and before the caller's callback.</summary>
+        protected virtual void OnSuccess()
+        {
+        }
+
         public void Call(Action<CallBase> onSuccess, Action<CallBase> onFailure)
         {
             BeforeSend();
@@ -46,6 +51,7 @@ namespace zaltanix.coreserver.calls
             }
             errorCode = 0;
             ReadReply(reply.values);
+            OnSuccess();
             onSuccess?.Invoke(this);
         }
 

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Zenject;
+
+namespace Zaltanix.IdleMarket.Pool
+{
+    /// <summary>
+    /// Objects by prefab name (the prefabs under Resources/Gameplay): a returned one is reused,
+    /// otherwise a new one is made, injected, under this object.
+    /// </summary>
+    public class GameObjectPool : MonoBehaviour
+    {
+        [Inject] private DiContainer _container;
+        private readonly Dictionary<string, Stack<GameObject>> _free = new Dictionary<string, Stack<GameObject>>();
+
+        public GameObject getObject(string prefabName)
+        {
+            if (_free.TryGetValue(prefabName, out Stack<GameObject> free) && free.Count > 0)
+            {
+                GameObject reused = free.Pop();
+                reused.SetActive(true);
+                return reused;
+            }
+            GameObject prefab = Resources.Load<GameObject>("Gameplay/" + prefabName);
+            if (prefab == null)
+            {
+                Debug.LogError("#Pool# No prefab " + prefabName);
+                return null;
+            }
+            GameObject created = Instantiate(prefab, transform);
+            created.name = prefabName;
+            _container.InjectGameObject(created);
+            return created;
+        }
+
+        public T Provide<T>(string prefabName) where T : Component
+        {
+            return getObject(prefabName)?.GetComponent<T>();
+        }
+
+        public void unloadObject(GameObject instance)
+        {
+            instance.SetActive(false);
+            if (!_free.TryGetValue(instance.name, out Stack<GameObject> free))
+            {
+                free = new Stack<GameObject>();
+                _free[instance.name] = free;
+            }
+            free.Push(instance);
+        }
+    }
+}
