@@ -7,12 +7,22 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Zaltanix.Core.Game.Base.Model.Quests;
+using HutongGames.PlayMaker;
+using Zaltanix.IdleMarket.Boosters;
+using Zaltanix.IdleMarket.Cars;
 using Zaltanix.IdleMarket.Events;
 using Zaltanix.IdleMarket.Generators;
 using Zaltanix.IdleMarket.Market;
 using Zaltanix.IdleMarket.Model;
+using Zaltanix.IdleMarket.People;
+using Zaltanix.IdleMarket.PremiumResearch;
 using Zaltanix.IdleMarket.Quests;
 using Zaltanix.IdleMarket.Saves;
+using Zaltanix.IdleMarket.Tutorial;
+using Zaltanix.IdleMarket.UI;
+using Zaltanix.IdleMarket.UI.GeneralManager;
+using Zaltanix.IdleMarket.Utils;
+using Zaltanix.IdleMarket.VIP;
 using Zaltanix.Messaging;
 using Zenject;
 
@@ -235,6 +245,189 @@ namespace IdleMarket.Tests
             Assert.Equal(7, c.Resolve<MarketSystem>().GetGems());
             Assert.True(loaded.money > 850 + 3000);
             Assert.Contains(Engine.Logs, l => l.StartsWith("#Gameplay# Earned"));
+        }
+    
+        [Fact]
+        public void PremiumResearchesScaleWhatTheirNamesSay()
+        {
+            var player = _c.Resolve<MarketGameDynamicModel>("localplayer");
+            var runtime = _c.Resolve<PremiumResearchRuntimeModel>();
+            var people = _c.Resolve<PeopleSystem>();
+            GeneratorModel bakery = _model.zones["BAKERY"];
+            GeneratorModel checkout = _model.zones["CHECKOUT_1"];
+            double price = bakery.GetLevelUpPriceForLevel(1), time = bakery.TimeToProduce, salary = bakery.NextLevelResearchCost;
+            double cashierTime = checkout.TimeToProduce, cashierPrice = checkout.GetLevelUpPriceForLevel(1), value = bakery.GetCurrentProduction();
+            float walk = people.GetWalkTime(Vector3.zero, Vector3.forward * 10);
+            foreach (string research in _c.Resolve<MarketGameStaticModel>().researches.Keys)
+            {
+                player.premiumResearches[research] = new PremiumResearchDynamicModel { templateId = research, level = 2 };
+            }
+            player.premiumResearches["FAMILY_CARS"].level = 10;
+
+            var controller = _c.Resolve<PremiumResearchController>();
+            controller.RefreshAll();
+
+            Assert.Equal(price * 0.9, bakery.GetLevelUpPriceForLevel(1), 4);
+            Assert.Equal(time * 0.8, bakery.TimeToProduce, 4);
+            Assert.Equal(salary * 0.8, bakery.NextLevelResearchCost, 4);
+            Assert.Equal(cashierPrice * 0.9, checkout.GetLevelUpPriceForLevel(1), 4);
+            Assert.Equal(cashierTime / 1.2, checkout.TimeToProduce, 4);
+            Assert.Equal(value * 1.4 * 1.25, bakery.GetCurrentProduction(), 4);
+            Assert.Equal(walk / 1.5, people.GetWalkTime(Vector3.zero, Vector3.forward * 10), 4);
+            Assert.Equal(2, runtime.maxVideoPowerUp);
+            Assert.Equal(1.2f, runtime.rewardVipMultiplier, 4);
+            Assert.Equal(2f, runtime.moneyVanMultiplier, 4);
+            Assert.True(runtime.generalManagerAvaiable);
+            Assert.Equal(3 * 3600, _market.GeneralManagerTime);
+
+            Engine.Wait(7);
+            Assert.Contains(Object.FindObjectsOfType<CarController>(), car => car.Model?.peopleInside.Count == 2);
+
+            controller.RefreshResearch("NOPE");
+            Assert.Contains("[Error] Research with id NOPE not found in dynamic data", Engine.Logs);
+        }
+
+        [Fact]
+        public void GeneralManagerMenuBuysTheManagerWithGemsAndTellsWhenShort()
+        {
+            var ui = _c.Resolve<UISystem>();
+            var menu = ui.transform.Find("GeneralManagerMenu").GetComponent<GeneralManagerMenu>();
+            menu.Show();
+
+            Assert.True(Engine.Tap("buyButton"));
+            Engine.Wait(0.5f);
+            Assert.Equal("Not enough gems", ui.noticePopup.mNoticeLabel.text);
+            Assert.False(ui.waitingServerResponsePopup.gameObject.activeSelf);
+            Assert.Equal(0, _market.GetGeneralManagerLevel());
+
+            _market.AddGems(150);
+            Engine.Tap("buyButton");
+            Engine.Wait(0.5f);
+            Assert.Equal(50, _market.GetGems());
+            Assert.Equal(1, _market.GetGeneralManagerLevel());
+            Assert.Equal(0.4f, ((UnityEngine.UI.Slider)menu.Get("_slider")).value, 4);
+            Assert.Equal("GENERAL_MANAGER", GameServer.Received.Last().Parameters["templateId"]);
+            Assert.False(ui.waitingServerResponsePopup.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void VipCarsComeOnTheirTimerAndPayTheirRewards()
+        {
+            var vip = _c.Resolve<VIPSystem>();
+            var van = _c.Resolve<MarketGameStaticModel>().money_vans["VIP_0"];
+            Engine.Wait(29);
+            Assert.True(vip.IsVIPZoneAvailable);
+            Engine.Wait(4);
+            Assert.False(vip.IsVIPZoneAvailable);
+            PeopleVIPController person = vip.FindPerson(vip.NewestVIPClientId);
+            Assert.InRange(person.GetModel().rewardVIPMoneyMultiplier, van.minAmount[0], van.maxAmount[2]);
+            Assert.InRange(vip.NextSpawnDelay, van.minSpawnDelay[0], van.maxSpawnDelay[2]);
+
+            person.GetModel().reward = PeopleModel.RewardType.Money;
+            double reward = vip.CalculateMoneyReward(person.GetModel().rewardVIPMoneyMultiplier);
+            double money = _model.money;
+            vip.ClaimCarReward(vip.NewestVIPCarId);
+            Engine.Wait(3);
+            Assert.Equal(money + reward, _model.money, 3);
+            Assert.True(vip.IsVIPZoneAvailable);
+
+            van.cashProbability = -1;
+            GameServer.Replies["/User/DroneKill"] = new Dictionary<string, object> { ["prizeGems"] = 8 };
+            vip.ClaimClientReward(vip.CreatePerson(100));
+            Assert.Equal(8, _market.GetGems());
+
+            GameServer.Replies.Clear();
+            PeopleVIPController unpaid = vip.CreatePerson(101);
+            Assert.Equal(PeopleModel.RewardType.MoneyFromMissingGems, unpaid.GetModel().reward);
+            money = _model.money;
+            vip.ClaimClientReward(unpaid);
+            Engine.Wait(1);
+            Assert.Equal(8, _market.GetGems());
+            Assert.True(_model.money > money);
+        }
+
+        [Fact]
+        public void ReviewIsAskedOnShopsBuiltAtMostThreeTimesAndNotDuringATutorial()
+        {
+            var tutorials = _c.Resolve<TutorialSystem>();
+            _model.money = 1e12;
+            tutorials.CompleteStep(ETutorial.Welcome, 1);
+            _market.LevelUpGenerator("MEAT");
+            Assert.Equal(0, StoreReview.Requests);
+
+            tutorials.FinishTutorial(ETutorial.Welcome);
+            foreach (string shop in new[] { "FISH", "CLOTHING", "FRAGANCE", "JEWEL" })
+            {
+                _market.LevelUpGenerator(shop);
+            }
+            Assert.Equal(3, StoreReview.Requests);
+        }
+
+        [Fact]
+        public void TutorialsFakeAMidGameMarketAndTheirActionsDriveTheTutorialSystem()
+        {
+            _market.TutorialStart();
+            Assert.Equal(2, _model.evolution);
+            Assert.True(_model.zones["FISH"].IsBuilt);
+            Assert.Equal(1, _market.GetStatistic("BUILD_MEAT"));
+            _market.TutorialEnd();
+            Assert.Equal(0, _model.evolution);
+            Assert.False(_model.zones["MEAT"].IsBuilt);
+            Assert.Equal(0, _market.GetStatistic("BUILD_FISH"));
+
+            var tutorials = _c.Resolve<TutorialSystem>();
+            var step = new CompleteTutorialStep { Tutorial = ETutorial.Welcome, Step = new FsmInt { Value = 3 } };
+            new GameObject("WelcomeStep").AddComponent<PlayMakerFSM>().startState.Add(step);
+            Engine.RunFrame(0.1f);
+            Assert.True(step.Finished && tutorials.IsAnyTutorialRunning && tutorials.IsInputLocked);
+            Assert.Equal(3, tutorials.Progress["Welcome"]);
+
+            var finish = new FinishTutorial { Tutorial = ETutorial.Welcome };
+            new GameObject("WelcomeEnd").AddComponent<PlayMakerFSM>().startState.Add(finish);
+            Engine.RunFrame(0.1f);
+            Assert.True(finish.Finished && tutorials.IsCompleted(ETutorial.Welcome) && tutorials.IsCompleted(ETutorial.MoneyVans));
+            Assert.False(tutorials.IsAnyTutorialRunning || tutorials.IsInputLocked);
+
+            Object.FindObjectOfType<TutorialsController>().MoveCameraTo(new Vector3(5, 20, 5), 1);
+            Engine.Wait(1);
+            Assert.Equal(new Vector3(5, 20, 5).ToString(), Camera.main.transform.position.ToString());
+        }
+
+        [Fact]
+        public void TimerShowsTheMarketTimeEachSecondAndSoundsPlayThroughTheAudioSystem()
+        {
+            var timer = (Timer)_market.Get("_timer");
+            timer.gameObject.SetActive(true);
+            timer.Show(_model);
+            var label = (TMPro.TextMeshProUGUI)timer.Get("_label");
+            Assert.Equal("0s", label.text);
+            Engine.Wait(62);
+            Assert.Equal("1m 1s", label.text);
+
+            var helper = new GameObject("Helper").AddComponent<AnimatorHelper>();
+            _c.InjectGameObject(helper.gameObject);
+            helper.PlaySound("cash_register_2");
+            Assert.Equal(new[] { "cash_register_2" }, GameObject.Find("AudioSystem").GetComponent<AudioSource>().Played);
+        }
+
+        [Fact]
+        public void BoostersBringABusOrSpeedZonesUpForTheirTime()
+        {
+            var boosters = _c.Resolve<BoostersSystem>();
+            Assert.InRange(boosters.CalculateRandomRewardAmount(BoosterType.Bus), 3, 6);
+            double time = _model.zones["BAKERY"].TimeToProduce;
+
+            boosters.WatchVideoForBooster(BoosterType.Shops, 60);
+            Assert.Equal(time / 2, _model.zones["BAKERY"].TimeToProduce, 4);
+            Assert.False(boosters.IsOfferDue(BoosterType.Shops));
+            boosters.WatchVideoForBooster(BoosterType.Bus, 4);
+            Assert.Equal(4, Object.FindObjectsOfType<CarController>().Single(c => c.Model != null).Model.peopleInside.Count);
+            boosters.DismissBooster(BoosterType.Checkouts);
+            Assert.False(boosters.IsOfferDue(BoosterType.Checkouts));
+
+            Engine.Wait(61);
+            Assert.Equal(time, _model.zones["BAKERY"].TimeToProduce, 4);
+            Assert.True(boosters.IsOfferDue(BoosterType.Bus) == false && boosters.IsOfferDue(BoosterType.Checkouts) == false);
         }
     }
 }
