@@ -100,17 +100,20 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Clicks the active button of that name, else an IMGUI button with that label.</summary>
+        /// <summary>
+        /// Clicks the active button of that name (the one drawn last, on top, when there are
+        /// several), else an IMGUI button with that label.
+        /// </summary>
         public static bool Tap(string name)
         {
-            foreach (GameObject go in LiveObjects(false))
+            UnityEngine.UI.Button button = LiveObjects(false)
+                .Where(go => go.name == name && go.activeInHierarchy)
+                .Select(go => go.GetComponent<UnityEngine.UI.Button>())
+                .LastOrDefault(b => b != null && b.isActiveAndEnabled && b.interactable);
+            if (button != null)
             {
-                var button = go.GetComponent<UnityEngine.UI.Button>();
-                if (go.name == name && button != null && button.isActiveAndEnabled && button.interactable)
-                {
-                    button.onClick.Invoke();
-                    return true;
-                }
+                button.onClick.Invoke();
+                return true;
             }
             GuiClick = name;
             RunGui();
@@ -327,6 +330,8 @@ namespace UnityEngine
         }
 
         internal static void BeginSceneBuild(string scene) => _buildingScene = scene;
+
+        internal static bool IsBuildingScene => _buildingScene != null;
 
         /// <summary>Wakes what the scene's builder created, lowest [DefaultExecutionOrder] first.</summary>
         internal static void EndSceneBuild()
@@ -611,6 +616,7 @@ namespace UnityEngine
                 }
             }
             if (from is Behaviour b) ((Behaviour)to).SetEnabledSilently(b.enabled);
+            if (from is UnityEngine.UI.Button button) ((UnityEngine.UI.Button)to).onClick.CopyPersistent(button.onClick, target => Remap(target, map));
         }
 
         private static object Remap(object value, Dictionary<Object, Object> map)

@@ -189,8 +189,13 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
+        /// <summary>Adds what the type's [RequireComponent] asks for first, as Unity does.</summary>
         public Component AddComponent(Type type)
         {
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                if (GetComponent(required.type) == null) AddComponent(required.type);
+            }
             var component = (Component)Activator.CreateInstance(type);
             component.gameObject = this;
             if (component is RectTransform rect && transform is not RectTransform)
@@ -217,6 +222,8 @@ namespace UnityEngine
             }
             return default;
         }
+
+        public Component GetComponent(Type type) => components.Find(type.IsInstanceOfType);
 
         public T[] GetComponents<T>()
         {

@@ -70,6 +70,14 @@ namespace UnityEngine
         }
     }
 
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public RequireComponent(Type type) => this.type = type;
+
+        public Type type { get; }
+    }
+
     /// <summary>Lower orders are woken first when a scene is loaded.</summary>
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class DefaultExecutionOrder : Attribute

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Events and UnityEngine.UI: controls that hold their state (texts,
 // sprites, slider value, listeners); Engine.Tap clicks a Button, Engine.Look prints what they show.
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine.Events;
@@ -8,11 +9,26 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
+    /// <summary>Listeners added while a scene is built are the inspector's (persistent): a clone keeps them.</summary>
     public class UnityEvent
     {
         private readonly List<UnityAction> _listeners = new List<UnityAction>();
+        private readonly List<UnityAction> _persistent = new List<UnityAction>();
 
-        public void AddListener(UnityAction call) => _listeners.Add(call);
+        public void AddListener(UnityAction call)
+        {
+            _listeners.Add(call);
+            if (Engine.IsBuildingScene) _persistent.Add(call);
+        }
+
+        internal void CopyPersistent(UnityEvent from, Func<object, object> remap)
+        {
+            foreach (UnityAction call in from._persistent)
+            {
+                object target = call.Target == null ? null : remap(call.Target);
+                AddListener((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), target, call.Method));
+            }
+        }
 
         /// <summary>Delegates compare by method and target, so a new method-group delegate removes the old one.</summary>
         public void RemoveListener(UnityAction call) => _listeners.Remove(call);

@@ -274,7 +274,7 @@ namespace IdleMarket.Tests
             Assert.Equal(cashierTime / 1.2, checkout.TimeToProduce, 4);
             Assert.Equal(value * 1.4 * 1.25, bakery.GetCurrentProduction(), 4);
             Assert.Equal(walk / 1.5, people.GetWalkTime(Vector3.zero, Vector3.forward * 10), 4);
-            Assert.Equal(2, runtime.maxVideoPowerUp);
+            Assert.Equal(600, runtime.maxVideoPowerUp);
             Assert.Equal(1.2f, runtime.rewardVipMultiplier, 4);
             Assert.Equal(2f, runtime.moneyVanMultiplier, 4);
             Assert.True(runtime.generalManagerAvaiable);
@@ -291,8 +291,8 @@ namespace IdleMarket.Tests
         public void GeneralManagerMenuBuysTheManagerWithGemsAndTellsWhenShort()
         {
             var ui = _c.Resolve<UISystem>();
-            var menu = ui.transform.Find("GeneralManagerMenu").GetComponent<GeneralManagerMenu>();
-            menu.Show();
+            GeneralManagerMenu menu = ui.generalManagerMenu;
+            ui.ShowGeneralManagerMenu();
 
             Assert.True(Engine.Tap("buyButton"));
             Engine.Wait(0.5f);

@@ -1,8 +1,10 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Zenject;
 using Zaltanix.IdleMarket.Market;
 using Zaltanix.IdleMarket.Model;
+using Zaltanix.IdleMarket.UI;
 
 namespace Zaltanix.IdleMarket.Boosters
 {
@@ -17,19 +19,38 @@ namespace Zaltanix.IdleMarket.Boosters
     /// <summary>
     /// Video boosters: a reward is rolled from the data; the bus brings that many customers in one
     /// vehicle, the shops and checkouts boosters speed those zones up for the booster's min_value
-    /// seconds. A dismissed booster is offered again after its offer delay.
+    /// seconds. Each booster is offered after its offer delay, one offer at a time; watched or
+    /// dismissed, it is offered again after the delay.
     /// </summary>
     public class BoostersSystem
     {
         [Inject] private MarketSystem _marketSystem;
         [Inject] private MarketGameStaticModel _data;
+        [Inject] private UISystem _ui;
 
         private readonly Dictionary<BoosterType, float> _nextOffer = new Dictionary<BoosterType, float>();
+        private bool _offering;
+
+        public void Tick()
+        {
+            foreach (BoosterType type in Enum.GetValues(typeof(BoosterType)))
+            {
+                if (!_nextOffer.ContainsKey(type))
+                {
+                    Reschedule(type);
+                }
+                else if (!_offering && IsOfferDue(type))
+                {
+                    _offering = true;
+                    _ui.Popups.ShowBoosterPopup(type);
+                }
+            }
+        }
 
         public int CalculateRandomRewardAmount(BoosterType type)
         {
             BoosterStaticModel booster = Get(type);
-            return Random.Range(booster.min_value, booster.max_value + 1);
+            return UnityEngine.Random.Range(booster.min_value, booster.max_value + 1);
         }
 
         public void WatchVideoForBooster(BoosterType type, int rewardAmount)
@@ -47,18 +68,23 @@ namespace Zaltanix.IdleMarket.Boosters
                     market.checkoutsBoostEnd = market.elapsedTime + Get(type).min_value;
                     break;
             }
-            _nextOffer[type] = market.elapsedTime + Get(type).offer_delay;
+            Reschedule(type);
         }
 
         public void DismissBooster(BoosterType type)
         {
-            _nextOffer[type] = _marketSystem.GetModel().elapsedTime + Get(type).offer_delay;
+            Reschedule(type);
         }
 
-        /// <summary>Whether the booster may be offered now: never offered yet, or its delay has passed.</summary>
         public bool IsOfferDue(BoosterType type)
         {
-            return !_nextOffer.TryGetValue(type, out float at) || _marketSystem.GetModel().elapsedTime >= at;
+            return _nextOffer.TryGetValue(type, out float at) && _marketSystem.GetModel().elapsedTime >= at;
+        }
+
+        private void Reschedule(BoosterType type)
+        {
+            _offering = false;
+            _nextOffer[type] = _marketSystem.GetModel().elapsedTime + Get(type).offer_delay;
         }
 
         private BoosterStaticModel Get(BoosterType type)

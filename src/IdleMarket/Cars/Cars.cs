@@ -123,7 +123,10 @@ namespace Zaltanix.IdleMarket.Cars
         }
     }
 
-    /// <summary>A VIP car: it parks in the VIP zone, without a parking slot, and waits for the player.</summary>
+    /// <summary>
+    /// A VIP car: it parks in the VIP zone, without a parking slot, and waits for the player: a tap
+    /// on it offers its VIP's reward.
+    /// </summary>
     public class CarVIPController : CarController
     {
         public class Factory : PlaceholderFactory<CarModel, CarVIPView, CarVIPController>
@@ -138,6 +141,15 @@ namespace Zaltanix.IdleMarket.Cars
         }
 
         [Inject] private VIPSystem _vipSystem;
+        [Inject] private Zaltanix.IdleMarket.UI.UISystem _ui;
+
+        private void OnTapped()
+        {
+            if (Model != null && Model.peopleInside.Count > 0)
+            {
+                _ui.Popups.ShowVIPPopup(Model.peopleInside[0].GetModel());
+            }
+        }
 
         public override void StartParking()
         {
@@ -153,6 +165,9 @@ namespace Zaltanix.IdleMarket.Cars
         {
             base.Park();
             transform.position = Market.GetVIPMoneyPathPoints()[0].position;
+            var button = GetComponent<UnityEngine.UI.Button>();
+            button.onClick.RemoveListener(OnTapped);
+            button.onClick.AddListener(OnTapped);
         }
 
         public void RemovePeopleInside()

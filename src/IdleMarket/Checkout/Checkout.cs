@@ -61,6 +61,11 @@ namespace Zaltanix.IdleMarket.Checkout
             }
         }
 
+        protected override void OnTapped()
+        {
+            Ui.ShowCashiersMenu();
+        }
+
         public override void Reset()
         {
             Model?.queueCheckout.Clear();

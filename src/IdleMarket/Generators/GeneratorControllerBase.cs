@@ -1,20 +1,24 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Zenject;
 using Zaltanix.IdleMarket.Market;
+using Zaltanix.IdleMarket.UI;
 using Zaltanix.IdleMarket.Utils;
 
 namespace Zaltanix.IdleMarket.Generators
 {
     /// <summary>
-    /// The scene object of one zone, taken from the gameplay pool by its prefab name: it is placed
-    /// on the zone's anchor, shows the zone while built and runs its work each tick.
+    /// The scene object of one zone, taken from the gameplay pool by its prefab name and named after
+    /// the zone: it is placed on the zone's anchor, shows the zone while built, runs its work each
+    /// tick, and a tap on it opens its menu.
     /// </summary>
     public class GeneratorControllerBase : MonoBehaviour
     {
         [SerializeField] private GeneratorViewBase _view;
 
         [Inject] protected MarketSystem Market { get; private set; }
+        [Inject] protected UISystem Ui { get; private set; }
 
         public GeneratorViewBase View => _view;
 
@@ -28,8 +32,17 @@ namespace Zaltanix.IdleMarket.Generators
         public void Init(GeneratorModel model)
         {
             Model = model;
+            name = model.id;
             model.RefreshEmployees();
             RefreshVisuals();
+            var button = GetComponent<Button>();
+            button.onClick.RemoveListener(OnTapped);
+            button.onClick.AddListener(OnTapped);
+        }
+
+        protected virtual void OnTapped()
+        {
+            Ui.ShowSellingPointMenu(Model);
         }
 
         public virtual void Tick(float deltaTime)

@@ -47,6 +47,12 @@ namespace Zaltanix.IdleMarket.Generators
         [JsonIgnore] public List<int> queueCheckout = new List<int>();
         [JsonIgnore] public MarketModel market;
 
+        /// <summary>Read through this constructor, so the fields keep their defaults where the data is silent.</summary>
+        [JsonConstructor]
+        public GeneratorModel()
+        {
+        }
+
         private PremiumResearchRuntimeModel Research => market?.research ?? new PremiumResearchRuntimeModel();
 
         public bool IsBuilt => level >= 1;
@@ -134,7 +140,7 @@ namespace Zaltanix.IdleMarket.Generators
 
         public double GetCurrentProduction()
         {
-            return market != null && market.IsVideoPowerUpActive ? GetCurrentProductionWithVideo() : GetCurrentProductionWithNoVideo();
+            return isShop && market != null && market.IsVideoPowerUpActive ? GetCurrentProductionWithVideo() : GetCurrentProductionWithNoVideo();
         }
 
         public double GetCurrentProductionWithVideo()
@@ -142,9 +148,17 @@ namespace Zaltanix.IdleMarket.Generators
             return GetCurrentProductionWithNoVideo() * (market?.videoMultiplier ?? 1);
         }
 
-        /// <summary>A unit's worth: the level's value, the evolution's and the researches' multipliers, the quality seal.</summary>
+        /// <summary>
+        /// A shop's unit's worth: the level's value, the evolution's and the researches'
+        /// multipliers, the quality seal. A checkout's or the parking's production is the
+        /// customers it takes a minute.
+        /// </summary>
         public double GetCurrentProductionWithNoVideo()
         {
+            if (!isShop)
+            {
+                return ClientsPerMinute;
+            }
             double value = base_value * (1 + value_growth * Math.Max(0, level - 1));
             if (market == null)
             {

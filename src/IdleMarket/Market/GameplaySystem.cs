@@ -1,6 +1,8 @@
 using Newtonsoft.Json;
 using UnityEngine;
 using Zenject;
+using System;
+using Zaltanix.IdleMarket.Boosters;
 using Zaltanix.IdleMarket.Cars;
 using Zaltanix.IdleMarket.Events;
 using Zaltanix.IdleMarket.Model;
@@ -8,11 +10,13 @@ using Zaltanix.IdleMarket.People;
 using Zaltanix.IdleMarket.PremiumResearch;
 using Zaltanix.IdleMarket.Saves;
 using Zaltanix.IdleMarket.Tutorial;
+using Zaltanix.IdleMarket.UI;
 using Zaltanix.IdleMarket.Utils;
 using Zaltanix.IdleMarket.VIP;
 using Zaltanix.Messaging;
 using zaltanix.corebase;
 using zaltanix.corebase.user;
+using zaltanix.coreserver.calls;
 using zaltanix.coreserver.controllers;
 
 namespace Zaltanix.IdleMarket.Market
@@ -39,6 +43,9 @@ namespace Zaltanix.IdleMarket.Market
         [Inject] private ReviewSystem _reviewSystem;
         [Inject] private GameSettings _settings;
         [Inject] private IMessageBus _messageBus;
+        [Inject] private BoostersSystem _boostersSystem;
+        [Inject] private UISystem _ui;
+        [Inject] private CallFactory _callFactory;
 
         private void Start()
         {
@@ -66,6 +73,21 @@ namespace Zaltanix.IdleMarket.Market
                 _marketSystem.AddMoneyAmount(offline);
             }
             _messageBus.Subscribe<MarketEvolvedEvent>(OnMarketEvolved);
+            _ui.Popups.ShowQuantitiesPopup();
+            CheckVersion();
+        }
+
+        /// <summary>Offers the store when the server knows a newer version than this build's.</summary>
+        private void CheckVersion()
+        {
+            var call = _callFactory.Create<CallCheckVersion>();
+            call.Call(a =>
+            {
+                if (Version.TryParse(call.version, out Version latest) && latest > Version.Parse(_settings.APP_VERSION))
+                {
+                    _ui.Popups.ShowNewVersionPopup(call.version);
+                }
+            }, null);
         }
 
         private void StartMarket(MarketModel model)
@@ -83,6 +105,7 @@ namespace Zaltanix.IdleMarket.Market
             _marketSystem.Tick(deltaTime);
             _vipSystem.Tick(deltaTime * _research.moneyVanMultiplier);
             _peopleSystem.Tick(deltaTime);
+            _boostersSystem.Tick();
         }
 
         /// <summary>A new market at the new evolution: the zones and money start again; statistics and quests stay.</summary>

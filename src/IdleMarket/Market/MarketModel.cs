@@ -91,8 +91,6 @@ namespace Zaltanix.IdleMarket.Market
             foreach (GeneratorModel zone in zones.Values)
             {
                 zone.market = this;
-                zone.shopEmployees ??= new List<EmployeeModel>();
-                zone.queueCheckout ??= new List<int>();
             }
         }
 

@@ -19,6 +19,7 @@ namespace Zaltanix.IdleMarket.Model
         public NewMarketModel new_market = new NewMarketModel();
         public string premium_resource = "gems";
         public double video_multiplier = 2;
+        public int video_power_up_time = 300;
         public double quality_seal_multiplier = 1;
         public double booster_speed = 2;
         public float people_speed = 1;

@@ -49,6 +49,11 @@ namespace Zaltanix.IdleMarket.Parking
             }
         }
 
+        protected override void OnTapped()
+        {
+            Ui.ShowParkingMenu(this);
+        }
+
         public override void Reset()
         {
             _occupied = 0;

@@ -12,6 +12,7 @@ namespace Zaltanix.IdleMarket.Pool
     {
         [Inject] private DiContainer _container;
         private readonly Dictionary<string, Stack<GameObject>> _free = new Dictionary<string, Stack<GameObject>>();
+        private readonly Dictionary<GameObject, string> _prefabOf = new Dictionary<GameObject, string>();
 
         public GameObject getObject(string prefabName)
         {
@@ -29,6 +30,7 @@ namespace Zaltanix.IdleMarket.Pool
             }
             GameObject created = Instantiate(prefab, transform);
             created.name = prefabName;
+            _prefabOf[created] = prefabName;
             _container.InjectGameObject(created);
             return created;
         }
@@ -41,10 +43,11 @@ namespace Zaltanix.IdleMarket.Pool
         public void unloadObject(GameObject instance)
         {
             instance.SetActive(false);
-            if (!_free.TryGetValue(instance.name, out Stack<GameObject> free))
+            string prefabName = _prefabOf.TryGetValue(instance, out string name) ? name : instance.name;
+            if (!_free.TryGetValue(prefabName, out Stack<GameObject> free))
             {
                 free = new Stack<GameObject>();
-                _free[instance.name] = free;
+                _free[prefabName] = free;
             }
             free.Push(instance);
         }

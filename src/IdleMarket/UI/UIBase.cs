@@ -16,6 +16,8 @@ namespace Zaltanix.IdleMarket.UI
     {
         [Zenject.Inject] protected UISystem UiSystem { get; private set; }
 
+        public MarketButton closeButton;
+
         private bool _initialized;
         private bool _subscribed;
 
@@ -30,6 +32,7 @@ namespace Zaltanix.IdleMarket.UI
             }
             IsShown = true;
             gameObject.SetActive(true);
+            closeButton?.onClick.AddListener(UiSystem.HideCurrentMenu);
             SubscribeToEvents();
             GetFocus();
             ShowAnimatedInternal();
@@ -38,6 +41,7 @@ namespace Zaltanix.IdleMarket.UI
         public void Hide()
         {
             IsShown = false;
+            closeButton?.onClick.RemoveListener(UiSystem.HideCurrentMenu);
             UnSubscribeToEvents();
             Sequence hiding = HideAnimatedInternal();
             if (hiding == null)
@@ -225,11 +229,31 @@ namespace Zaltanix.IdleMarket.UI.Buttons
     public class MarketButton : UnityEngine.UI.Button
     {
     }
+
+    /// <summary>A gem price: its button can be pressed while the player has the gems.</summary>
+    public class ButtonPriceReactive : MonoBehaviour
+    {
+        [SerializeField] private MarketButton _button;
+        [SerializeField] private TMPro.TextMeshProUGUI _priceLabel;
+
+        [Zenject.Inject] private Zaltanix.IdleMarket.Market.MarketSystem _marketSystem;
+
+        public double requiredPrice { get; set; }
+
+        public bool interactable => _marketSystem.GetGems() >= requiredPrice;
+
+        private void Update()
+        {
+            _button.interactable = interactable;
+            _priceLabel.text = requiredPrice.ToString();
+        }
+    }
 }
 
 namespace zaltanix.ui
 {
     /// <summary>Writes the text of its key into the label on its object.</summary>
+    [RequireComponent(typeof(TMPro.TextMeshProUGUI))]
     public class TextLocalize : MonoBehaviour
     {
         public string key;

@@ -149,8 +149,7 @@ namespace Zaltanix.IdleMarket.UI.Popups
                 double[] reward = TurnTableRewards[_GetRewordIndex];
                 if (reward[0] == 1)
                 {
-                    _marketSystem.AddMoneyAmount(reward[1]);
-
+                    // The flying money credits the reward when it lands.
                     ShowFlyingMoneys(reward[1]);
                 }
                 else if (reward[0] == 2)
