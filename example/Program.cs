@@ -1,12 +1,14 @@
 // Plays Unity's part for the game: registers the scenes, loads the first one, runs frames and
 // reads the player's hands from standard input, one command a line:
 //   wait SECONDS | tap NAME | type NAME TEXT | swipe DX DY | look | quit
+// Options: --data DIR (saves and settings), --channel NAME (the distribution channel).
 using System;
 using System.Globalization;
 using System.IO;
 using HedgehogTeam.EasyTouch;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using zaltanix.video;
 
 namespace IdleMarket.Example
 {
@@ -18,16 +20,17 @@ namespace IdleMarket.Example
         public static int Main(string[] args)
         {
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "IdleMarket");
+            string channel = null;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--data") data = args[i + 1];
+                if (args[i] == "--channel") channel = args[i + 1];
             }
             Application.persistentDataPath = data;
+            VideoAdSystem.Channel = channel ?? VideoAdSystem.Channel;
 
             Scenes.Register();
             SceneManager.LoadScene(0);
-            SceneManager.LoadScene(1, LoadSceneMode.Additive);
-            SceneManager.SetActiveScene(SceneManager.GetSceneByName(Scenes.MARKET));
             Engine.RunFrame(0);
 
             string line;

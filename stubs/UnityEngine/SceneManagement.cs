@@ -64,7 +64,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int buildIndex, LoadSceneMode mode = LoadSceneMode.Single) =>
             buildIndex >= 0 && buildIndex < _scenes.Count ? LoadSceneAsync(_scenes[buildIndex].name, mode) : Missing(buildIndex.ToString());
 
-        /// <summary>Progresses over the next frames; the scene is built on the frame progress reaches 1.</summary>
+        /// <summary>Takes about a second of frames; the scene is built on the frame it completes.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             if (BuildIndexOf(sceneName) < 0) return Missing(sceneName);
@@ -91,7 +91,7 @@ namespace UnityEngine.SceneManagement
         {
             foreach ((AsyncOperation op, Action done) in _pending.ToList())
             {
-                op.progress = Math.Min(op.progress + 0.3f, 0.9f);
+                op.progress = Math.Min(op.progress + Time.deltaTime, 0.9f);
                 if (op.progress < 0.9f) continue;
                 if (op.isDone || !_pending.Remove((op, done))) continue;
                 done();

@@ -14,6 +14,11 @@ namespace IdleMarket.Tests
         {
             Engine.LogToConsole = false;
             Engine.Reset();
+            // The debug editor's menus live for the whole application: a test is a new one.
+            foreach (Type menu in new[] { typeof(zaltanix.game.ui.PlayerInfoGameEditorMenu), typeof(zaltanix.game.ui.TestUIGameEditorMenu) })
+            {
+                menu.GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            }
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "IdleMarketTests", Guid.NewGuid().ToString("N"));
         }
 

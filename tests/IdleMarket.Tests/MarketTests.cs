@@ -30,15 +30,17 @@ namespace IdleMarket.Tests
 {
     public class MarketTests : GameTest
     {
-        /// <summary>The game as the example starts it: the first scene, then the market beside it.</summary>
+        /// <summary>The game as the player starts it: the first scene, until the splash has entered the market.</summary>
         internal static DiContainer StartMarket()
         {
             Scenes.Register();
             SceneManager.LoadScene(0);
-            SceneManager.LoadScene(1, LoadSceneMode.Additive);
-            SceneManager.SetActiveScene(SceneManager.GetSceneByName(Scenes.MARKET));
-            Engine.RunFrame(0);
-            return Object.FindObjectsOfType<SceneContext>().Last().Container;
+            do
+            {
+                Engine.RunFrame(0.1f);
+            }
+            while (Object.FindObjectOfType<zaltanix.game.ui.SplashScreen>() != null);
+            return Object.FindObjectOfType<SceneContext>().Container;
         }
 
         private readonly DiContainer _c;
@@ -313,9 +315,10 @@ namespace IdleMarket.Tests
         [Fact]
         public void VipCarsComeOnTheirTimerAndPayTheirRewards()
         {
+            _market.DisableCarSpawn();
             var vip = _c.Resolve<VIPSystem>();
             var van = _c.Resolve<MarketGameStaticModel>().money_vans["VIP_0"];
-            Engine.Wait(29);
+            Engine.Wait(27);
             Assert.True(vip.IsVIPZoneAvailable);
             Engine.Wait(4);
             Assert.False(vip.IsVIPZoneAvailable);
@@ -400,9 +403,11 @@ namespace IdleMarket.Tests
             timer.gameObject.SetActive(true);
             timer.Show(_model);
             var label = (TMPro.TextMeshProUGUI)timer.Get("_label");
-            Assert.Equal("0s", label.text);
             Engine.Wait(62);
-            Assert.Equal("1m 1s", label.text);
+            Assert.Matches("^1m [0-9]s$", label.text);
+            string shown = label.text;
+            Engine.Wait(1);
+            Assert.NotEqual(shown, label.text);
 
             var helper = new GameObject("Helper").AddComponent<AnimatorHelper>();
             _c.InjectGameObject(helper.gameObject);

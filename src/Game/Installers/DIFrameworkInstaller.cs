@@ -34,6 +34,7 @@ namespace Zaltanix.Game.Installers
 			Container.Bind<IMessageBusGlobalSubscriber>().To<MessageBus>().AsSingle();
 			Container.BindAllInterfacesAndSelf<SyncService>().To<SyncService>().AsSingle();
 			Container.Bind<GameSettings>().AsSingle();
+			Container.Bind<Zaltanix.IdleMarket.Model.MarketGameStaticModel>().AsSingle();
 			Container.Bind<TaskManager>().AsSingle();
 
 			Container.Bind<CoreServerSettings>().AsSingle();

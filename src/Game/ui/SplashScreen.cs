@@ -106,6 +106,7 @@ namespace zaltanix.game.ui
             _videoSystem.requestPermission();
 
             OnInAnimationStart();
+            RefreshUserInfo();
 
             // The screen is marked as shown before EnterScene, the same order used on every entry
             // path.

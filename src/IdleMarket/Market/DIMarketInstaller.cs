@@ -39,7 +39,6 @@ namespace Zaltanix.IdleMarket.Market
             Container.Bind<UISystem>().FromInstance(uiSystem).AsSingle();
             Container.Bind<GameObjectPool>().WithId("gameplay").FromInstance(gameplayPool).AsSingle();
 
-            Container.Bind<MarketGameStaticModel>().AsSingle();
             Container.Bind<IGameStaticModel>().To<MarketGameStaticModel>().FromResolve();
             Container.Bind<MarketGameDynamicModel>().WithId("localplayer").AsSingle();
             Container.Bind<IWarehouse<Quest>>().To<DataWarehouse<Quest>>().AsSingle();
