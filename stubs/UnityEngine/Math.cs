@@ -230,9 +230,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random _random = new System.Random();
-
-        public static void InitState(int seed) => _random = new System.Random(seed);
+        private static readonly System.Random _random = new System.Random();
 
         /// <summary>min included, max excluded (min when they are equal).</summary>
         public static int Range(int minInclusive, int maxExclusive) =>

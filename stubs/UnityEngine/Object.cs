@@ -61,8 +61,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
 
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>(false);
@@ -132,7 +130,6 @@ namespace UnityEngine
             if (routine != null) routine.stopped = true;
         }
 
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
     public sealed class GameObject : Object
@@ -142,8 +139,6 @@ namespace UnityEngine
         internal bool isAsset;
         internal bool destroyed;
         internal string sceneName;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -306,12 +301,6 @@ namespace UnityEngine
             set => localRotation = value;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => localRotation.eulerAngles;
-            set => localRotation = Quaternion.Euler(value);
-        }
-
         public Vector3 localEulerAngles
         {
             get => localRotation.eulerAngles;
@@ -369,13 +358,6 @@ namespace UnityEngine
                 position = world;
             }
             Engine.HierarchyChanged(gameObject, wasLive, wasActive);
-        }
-
-        public void SetAsLastSibling()
-        {
-            if (_parent == null) return;
-            _parent.children.Remove(this);
-            _parent.children.Add(this);
         }
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();

@@ -139,11 +139,6 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, value);
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            if (File.Exists(FilePath)) File.Delete(FilePath);
-        }
     }
 
     public static class Application
@@ -200,7 +195,7 @@ namespace UnityEngine
             _loaded.Clear();
         };
 
-        public static string Root { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+        private static readonly string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         /// <summary>A prefab built in code: it leaves the scene and is only ever cloned.</summary>
         public static void Add(string path, Object asset)

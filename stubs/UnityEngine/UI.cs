@@ -46,9 +46,10 @@ namespace UnityEngine.UI
 {
     public class VertexHelper
     {
-        public int currentVertCount { get; private set; }
-
-        public void Clear() => currentVertCount = 0;
+        /// <summary>No mesh is built here.</summary>
+        public void Clear()
+        {
+        }
     }
 
     public abstract class Graphic : MonoBehaviour
@@ -112,15 +113,11 @@ namespace UnityEngine.UI
     {
         private float _value;
 
-        public float minValue { get; set; }
-
-        public float maxValue { get; set; } = 1;
-
-        /// <summary>Clamped to minValue..maxValue, as Unity's slider does.</summary>
+        /// <summary>Clamped to 0..1, the slider's default range.</summary>
         public float value
         {
             get => _value;
-            set => _value = Mathf.Clamp(value, minValue, maxValue);
+            set => _value = Mathf.Clamp(value, 0, 1);
         }
 
         internal override string Describe() => "slider=" + _value.ToString("0.00", CultureInfo.InvariantCulture);
@@ -128,7 +125,6 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public bool isOn { get; set; }
     }
 
     public class ScrollRect : MonoBehaviour

@@ -59,8 +59,6 @@ namespace Zaltanix.IdleMarket.People
 
         public Vector3 Position { get; private set; }
 
-        public bool IsWalking => _onArrived != null;
-
         public int GetId()
         {
             return Model.id;

@@ -114,7 +114,7 @@ namespace Zaltanix.IdleMarket.Utils
         [System.Diagnostics.Conditional("UNITY_ANDROID")]
         private void AskForAndroidReview(Action onFinished = null)
         {
-            Services.StoreReview.RequestReview(() => onFinished?.Invoke());
+            Services.StoreReview.RequestReview(onFinished);
         }
     }
 }
