@@ -51,10 +51,6 @@ namespace Zaltanix.IdleMarket.MarketArea.Upgrades.Model
 {
 }
 
-namespace Zaltanix.IdleMarket.Model
-{
-}
-
 namespace Zaltanix.IdleMarket.Model.Buildings
 {
 }
@@ -64,10 +60,6 @@ namespace Zaltanix.IdleMarket.Model.Utils
 }
 
 namespace Zaltanix.IdleMarket.Statistics
-{
-}
-
-namespace Zaltanix.IdleMarket.UI.Menus
 {
 }
 
