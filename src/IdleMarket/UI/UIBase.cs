@@ -9,41 +9,31 @@ using Zaltanix.IdleMarket.UI.Buttons;
 namespace Zaltanix.IdleMarket.UI
 {
     /// <summary>
-    /// Base of the full-screen menus: initialized once, shown with its animation (it then gets the
-    /// focus and listens to its events), hidden with its animation.
+    /// What menus and popups share: the close button, listening to their events while shown, and
+    /// deactivating once their hide animation is over (unless shown again meanwhile).
     /// </summary>
-    public abstract class MarketMenu : MonoBehaviour
+    public abstract class MarketWindow : MonoBehaviour
     {
-        [Zenject.Inject] protected UISystem UiSystem { get; private set; }
-
         public MarketButton closeButton;
 
-        private bool _initialized;
         private bool _subscribed;
 
         public bool IsShown { get; private set; }
 
-        public void Show()
+        protected void Open(UnityEngine.Events.UnityAction onClose)
         {
-            if (!_initialized)
-            {
-                _initialized = true;
-                InitializeInternal();
-            }
             IsShown = true;
             gameObject.SetActive(true);
-            closeButton?.onClick.AddListener(UiSystem.HideCurrentMenu);
+            closeButton?.onClick.AddListener(onClose);
             SubscribeToEvents();
-            GetFocus();
-            ShowAnimatedInternal();
         }
 
-        public void Hide()
+        protected void Close(UnityEngine.Events.UnityAction onClose, Func<Sequence> hideAnimation)
         {
             IsShown = false;
-            closeButton?.onClick.RemoveListener(UiSystem.HideCurrentMenu);
+            closeButton?.onClick.RemoveListener(onClose);
             UnSubscribeToEvents();
-            Sequence hiding = HideAnimatedInternal();
+            Sequence hiding = hideAnimation();
             if (hiding == null)
             {
                 gameObject.SetActive(false);
@@ -54,20 +44,6 @@ namespace Zaltanix.IdleMarket.UI
 
         protected virtual void InitializeInternal()
         {
-        }
-
-        public virtual void GetFocus()
-        {
-        }
-
-        protected virtual Sequence ShowAnimatedInternal(float duration = 0.2f)
-        {
-            return null;
-        }
-
-        protected virtual Sequence HideAnimatedInternal(float duration = 0.2f)
-        {
-            return null;
         }
 
         protected virtual void SubscribeToEventsInternal()
@@ -95,6 +71,48 @@ namespace Zaltanix.IdleMarket.UI
                 _subscribed = false;
                 UnSubscribeToEventsInternal();
             }
+        }
+    }
+
+    /// <summary>
+    /// Base of the full-screen menus: initialized once, shown with its animation (it then gets the
+    /// focus and listens to its events), hidden with its animation.
+    /// </summary>
+    public abstract class MarketMenu : MarketWindow
+    {
+        [Zenject.Inject] protected UISystem UiSystem { get; private set; }
+
+        private bool _initialized;
+
+        public void Show()
+        {
+            if (!_initialized)
+            {
+                _initialized = true;
+                InitializeInternal();
+            }
+            Open(UiSystem.HideCurrentMenu);
+            GetFocus();
+            ShowAnimatedInternal();
+        }
+
+        public void Hide()
+        {
+            Close(UiSystem.HideCurrentMenu, () => HideAnimatedInternal());
+        }
+
+        public virtual void GetFocus()
+        {
+        }
+
+        protected virtual Sequence ShowAnimatedInternal(float duration = 0.2f)
+        {
+            return null;
+        }
+
+        protected virtual Sequence HideAnimatedInternal(float duration = 0.2f)
+        {
+            return null;
         }
     }
 

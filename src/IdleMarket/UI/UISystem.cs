@@ -322,35 +322,18 @@ namespace Zaltanix.IdleMarket.UI
 namespace Zaltanix.IdleMarket.UI.Popups
 {
     /// <summary>Base popup: set up and shown with its animation at each showing; its close button closes it.</summary>
-    public class MarketPopup : MonoBehaviour
+    public class MarketPopup : MarketWindow
     {
-        public MarketButton closeButton;
-
-        private bool _subscribed;
-        private bool _shown;
-
         public void Show()
         {
             InitializeInternal();
-            _shown = true;
-            gameObject.SetActive(true);
-            SubscribeToEvents();
-            closeButton?.onClick.AddListener(OnCloseButtonClicked);
+            Open(OnCloseButtonClicked);
             ShowInternal();
         }
 
         public void Hide()
         {
-            _shown = false;
-            closeButton?.onClick.RemoveListener(OnCloseButtonClicked);
-            UnSubscribeToEvents();
-            Sequence hiding = HideInternal();
-            if (hiding == null)
-            {
-                gameObject.SetActive(false);
-                return;
-            }
-            hiding.OnComplete(() => gameObject.SetActive(_shown));
+            Close(OnCloseButtonClicked, () => HideInternal());
         }
 
         private void OnCloseButtonClicked()
@@ -358,18 +341,6 @@ namespace Zaltanix.IdleMarket.UI.Popups
             OnCloseButtonClickedInternal();
             FindObjectOfType<UISystem>()?.Popups.Closed(this);
             Hide();
-        }
-
-        protected virtual void InitializeInternal()
-        {
-        }
-
-        protected virtual void SubscribeToEventsInternal()
-        {
-        }
-
-        protected virtual void UnSubscribeToEventsInternal()
-        {
         }
 
         protected virtual void OnCloseButtonClickedInternal()
@@ -384,25 +355,6 @@ namespace Zaltanix.IdleMarket.UI.Popups
         protected virtual Sequence HideInternal(float duration = 0.2f)
         {
             return null;
-        }
-
-        /// <summary>Listens once, however often it is called.</summary>
-        protected void SubscribeToEvents()
-        {
-            if (!_subscribed)
-            {
-                _subscribed = true;
-                SubscribeToEventsInternal();
-            }
-        }
-
-        protected void UnSubscribeToEvents()
-        {
-            if (_subscribed)
-            {
-                _subscribed = false;
-                UnSubscribeToEventsInternal();
-            }
         }
     }
 }
