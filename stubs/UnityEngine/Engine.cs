@@ -102,7 +102,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Clicks the active button of that name (the one drawn last, on top, when there are
-        /// several), else an IMGUI button with that label.
+        /// several), else an IMGUI button with that label. A handler's exception is logged, as Unity does.
         /// </summary>
         public static bool Tap(string name)
         {
@@ -112,7 +112,14 @@ namespace UnityEngine
                 .LastOrDefault(b => b != null && b.isActiveAndEnabled && b.interactable);
             if (button != null)
             {
-                button.onClick.Invoke();
+                try
+                {
+                    button.onClick.Invoke();
+                }
+                catch (Exception e)
+                {
+                    Log(LogType.Exception, $"{name}.onClick: {e}");
+                }
                 return true;
             }
             GuiClick = name;

@@ -30,11 +30,13 @@ namespace IdleMarket.Tests
 {
     public class MarketTests : GameTest
     {
-        /// <summary>The game as the player starts it: the first scene, until the splash has entered the market.</summary>
+        /// <summary>The game as the player starts it: the first scene, the policy agreed, until the splash has entered the market.</summary>
         internal static DiContainer StartMarket()
         {
             Scenes.Register();
             SceneManager.LoadScene(0);
+            Engine.RunFrame(0);
+            Engine.Tap("agreeButton");
             do
             {
                 Engine.RunFrame(0.1f);
@@ -145,6 +147,7 @@ namespace IdleMarket.Tests
             Assert.False(evolved.zones["MEAT"].IsBuilt);
             Assert.Equal(10, evolved.zones["BAKERY"].GetCurrentProduction());
             Assert.Equal(1, _market.GetStatistic("BUILD_MEAT"));
+            Assert.Equal(1, _market.GetStatistic("REACH_EVOLUTION"));
             Assert.Contains("<GooglePlay Achievement Id EVOLUTION_1>", Social.Completed);
         }
 
@@ -234,6 +237,7 @@ namespace IdleMarket.Tests
             _model.money = 1000;
             _market.LevelUpGenerator("MEAT");
             _market.AddGems(7);
+            _c.Resolve<MarketGameDynamicModel>("localplayer").premiumResearches["FAST_BAKERS"] = new PremiumResearchDynamicModel { templateId = "FAST_BAKERS", level = 1 };
             _c.Resolve<SaveSystem>().Save(false);
             GameServer.ClockOffset = 7200;
 
@@ -247,6 +251,9 @@ namespace IdleMarket.Tests
             Assert.Equal(7, c.Resolve<MarketSystem>().GetGems());
             Assert.True(loaded.money > 850 + 3000);
             Assert.Contains(Engine.Logs, l => l.StartsWith("#Gameplay# Earned"));
+            Engine.Wait(1);
+            Assert.Equal(3 * 0.9, loaded.zones["BAKERY"].TimeToProduce, 4);
+            Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("[Exception]"));
         }
     
         [Fact]

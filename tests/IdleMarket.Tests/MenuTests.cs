@@ -104,6 +104,22 @@ namespace IdleMarket.Tests
         }
 
         [Fact]
+        public void AMaxedResearchCardsTapChangesNothing()
+        {
+            _market.AddGems(100);
+            _c.Resolve<MarketGameDynamicModel>("localplayer").premiumResearches["QUALITY_SEAL"] = new PremiumResearchDynamicModel { templateId = "QUALITY_SEAL", level = 1 };
+            int sent = GameServer.Received.Count;
+            Tap("researchesButton");
+            Assert.False(Engine.Tap("buy QUALITY_SEAL"));
+
+            ((Transform)_ui.premiumResearchesMenu.Get("_cards")).Find("QUALITY_SEAL").GetComponent<EpicResearchWidget>().OnUpgradeButtonClick();
+            Engine.RunFrame(0.1f);
+            Assert.Equal(100, _market.GetGems());
+            Assert.Equal(sent, GameServer.Received.Count);
+            Assert.False(_ui.waitingServerResponsePopup.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void TheQuestItemJumpsReceivesAndDropsQuests()
         {
             _market.DisableCarSpawn();

@@ -34,6 +34,8 @@ namespace IdleMarket.Tests
             SplashScreen splash = Start();
             Assert.True(splash.popupPolicy.activeSelf && VideoAdSystem.PermissionRequested);
             Assert.Equal("v1.0.0", ((TMPro.TMP_Text)splash.Get("_versionLabel")).text);
+            Engine.Wait(3);
+            Assert.False(SceneManager.GetSceneByName(Scenes.MARKET).isLoaded);
             Tap("agreeButton");
             Assert.False(splash.popupPolicy.activeSelf || splash.fcmPopup.activeSelf);
             Assert.True(VideoAdSystem.UserAgreed);
@@ -59,6 +61,8 @@ namespace IdleMarket.Tests
             SplashScreen splash = Start("twottcommon");
             Tap("agreeButton");
             Assert.True(splash.fcmPopup.activeSelf && splash.popupPolicy.activeSelf);
+            Engine.Wait(3);
+            Assert.False(SceneManager.GetSceneByName(Scenes.MARKET).isLoaded);
 
             Tap("mCommitBtn");
             Assert.Equal("姓名不能为空", Notice(splash));
@@ -78,9 +82,9 @@ namespace IdleMarket.Tests
             Assert.True(SceneManager.GetSceneByName(Scenes.MARKET).isLoaded);
 
             Engine.Reset();
-            splash = Start("twottcommon");
-            Tap("agreeButton");
-            Assert.False(splash.fcmPopup.activeSelf || splash.popupPolicy.activeSelf);
+            Start("twottcommon");
+            Engine.Wait(2.5f);
+            Assert.True(SceneManager.GetSceneByName(Scenes.MARKET).isLoaded);
         }
 
         [Fact]

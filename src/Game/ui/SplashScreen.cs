@@ -62,11 +62,11 @@ namespace zaltanix.game.ui
         string _channel;
 
         /// <summary>
-        /// Always true, so the guards in OnInject and OnEnterButtonClick never pass.
+        /// True until OnUserAgree stores the player's agreement under "display".
         /// </summary>
         public bool IsShowPrivicy()
         {
-            return true;
+            return PlayerPrefs.GetInt("display", 0) == 0;
         }
 
         public bool IsShowFCM()
@@ -102,17 +102,21 @@ namespace zaltanix.game.ui
 
         public void Awake()
         {
-            // Awake enters the scene at once without waiting for either popup to be answered.
+            // Awake enters the scene at once only when neither popup is still to be answered;
+            // otherwise OnUserAgree or OnPrivacySuc enters it.
             _videoSystem.requestPermission();
 
             OnInAnimationStart();
             RefreshUserInfo();
 
-            // The screen is marked as shown before EnterScene, the same order used on every entry
-            // path.
-            _kernel.MarksLoadingScreenAsShown();
+            if (!IsShowPrivicy() && !IsShowFCM())
+            {
+                // The screen is marked as shown before EnterScene, the same order used on every
+                // entry path.
+                _kernel.MarksLoadingScreenAsShown();
 
-            _kernel.EnterScene(_sceneModel, this);
+                _kernel.EnterScene(_sceneModel, this);
+            }
 
         }
 
@@ -151,7 +155,7 @@ namespace zaltanix.game.ui
 
         public void OnUserAgree()
         {
-            // Stored under "display", which is never read in this class.
+            // Stored under "display", which IsShowPrivicy reads on later launches.
             PlayerPrefs.SetInt("display", 1);
 
             // When consent is still needed the policy popup stays open and the scene is not

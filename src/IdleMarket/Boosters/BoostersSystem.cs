@@ -18,9 +18,9 @@ namespace Zaltanix.IdleMarket.Boosters
 
     /// <summary>
     /// Video boosters: a reward is rolled from the data; the bus brings that many customers in one
-    /// vehicle, the shops and checkouts boosters speed those zones up for the booster's min_value
-    /// seconds. Each booster is offered after its offer delay, one offer at a time; watched or
-    /// dismissed, it is offered again after the delay.
+    /// vehicle, the shops and checkouts boosters speed those zones up for that many seconds. Each
+    /// booster is offered after its offer delay, one offer at a time; watched or dismissed, it is
+    /// offered again after the delay, and an offer whose popup another path hid is made again.
     /// </summary>
     public class BoostersSystem
     {
@@ -33,6 +33,10 @@ namespace Zaltanix.IdleMarket.Boosters
 
         public void Tick()
         {
+            if (_offering && !_ui.boosterPopup.IsShown)
+            {
+                _offering = false;
+            }
             foreach (BoosterType type in Enum.GetValues(typeof(BoosterType)))
             {
                 if (!_nextOffer.ContainsKey(type))
@@ -62,10 +66,10 @@ namespace Zaltanix.IdleMarket.Boosters
                     _marketSystem.CreateNormalCarWithPeople(rewardAmount);
                     break;
                 case BoosterType.Shops:
-                    market.shopsBoostEnd = market.elapsedTime + Get(type).min_value;
+                    market.shopsBoostEnd = market.elapsedTime + rewardAmount;
                     break;
                 case BoosterType.Checkouts:
-                    market.checkoutsBoostEnd = market.elapsedTime + Get(type).min_value;
+                    market.checkoutsBoostEnd = market.elapsedTime + rewardAmount;
                     break;
             }
             Reschedule(type);

@@ -7,6 +7,7 @@ using Zaltanix.IdleMarket.Cars;
 using Zaltanix.IdleMarket.Events;
 using Zaltanix.IdleMarket.Model;
 using Zaltanix.IdleMarket.People;
+using Zaltanix.IdleMarket.Quests;
 using Zaltanix.IdleMarket.PremiumResearch;
 using Zaltanix.IdleMarket.Saves;
 using Zaltanix.IdleMarket.Tutorial;
@@ -62,9 +63,9 @@ namespace Zaltanix.IdleMarket.Market
             }
             _reviewSystem.HasToAskForReviewOnShopBuild = _settings.ASK_FOR_REVIEW_ON_SHOP_BUILD;
 
+            StartMarket(save?.market ?? MarketModel.Create(_data, 0));
             _researchController.Initialize();
             _researchController.RefreshAll();
-            StartMarket(save?.market ?? MarketModel.Create(_data, 0));
             _vipSystem.Init();
             if (save != null)
             {
@@ -124,6 +125,7 @@ namespace Zaltanix.IdleMarket.Market
             model.customersServed = old.customersServed;
             model.finishVideoPowerUpTimestamp = old.finishVideoPowerUpTimestamp;
             StartMarket(model);
+            _marketSystem.SetStatistic(QuestConstants.REACH_EVOLUTION, model.evolution);
             _saveSystem.Save(false);
         }
 

@@ -50,6 +50,15 @@ namespace Zaltanix.IdleMarket.UI.OfficeManager
 		{
 			OfficeManagerStatsProductOverview productOverviewWithLowestProduction = null;
 			OfficeManagerStatsProductOverview productOverviewWithHighestProduction = null;
+
+			// Rows bound to a zone of an earlier market, as before an evolution, are hidden.
+			foreach (OfficeManagerStatsProductOverview product in _products)
+			{
+				if (product.model != null && !element.zones.ContainsValue(product.model))
+				{
+					HideProductOverview(product);
+				}
+			}
 			
 			foreach (GeneratorModel zone in element.zones.Values)
 			{
