@@ -1,9 +1,12 @@
 // Stand-in for the game's own server: no network; each command is answered at once, OK with the
-// values the host set for it (Replies), or failed with the error code the host set (Failures).
+// values the host set for it (Replies, else server.json in the data folder: command → values), or
+// failed with the error code the host set (Failures).
 // A login also answers the user's id (a new one for an empty id) and a new session. It records
 // what it received, and its clock is the real UTC time plus a settable offset.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace Services
@@ -47,7 +50,10 @@ namespace Services
             {
                 return new GameServerReply(false, errorCode, new Dictionary<string, object>());
             }
-            Replies.TryGetValue(command, out Dictionary<string, object> set);
+            if (!Replies.TryGetValue(command, out Dictionary<string, object> set))
+            {
+                FileReplies().TryGetValue(command, out set);
+            }
             var values = new Dictionary<string, object>(set ?? new Dictionary<string, object>());
             if (command == LoginCommand)
             {
@@ -57,6 +63,15 @@ namespace Services
                 values.TryAdd("session", Guid.NewGuid().ToString("N"));
             }
             return new GameServerReply(true, 0, values);
+        }
+
+        /// <summary>The replies of server.json in the data folder, when that file exists.</summary>
+        private static Dictionary<string, Dictionary<string, object>> FileReplies()
+        {
+            string path = Path.Combine(Application.persistentDataPath, "server.json");
+            return File.Exists(path)
+                ? JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, object>>>(File.ReadAllText(path))
+                : new Dictionary<string, Dictionary<string, object>>();
         }
     }
 

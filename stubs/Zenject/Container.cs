@@ -223,6 +223,9 @@ namespace Zenject
             return obj;
         }
 
+        /// <summary>A new object of the type, created and injected by the container.</summary>
+        public T Instantiate<T>() => (T)Instantiate(typeof(T), null);
+
         /// <summary>Fills the [Inject] fields and properties of the object and its base classes, then calls its [Inject] methods.</summary>
         public void Inject(object injectable) => InjectMembers(injectable, new Args(null));
 

@@ -63,6 +63,9 @@ namespace IdleMarket.Tests
         [Fact]
         public void NewMarketStartsWithItsBakeryAndEarnsFromCustomers()
         {
+            var boot = (zaltanix.taskmanager.Task[])Object.FindObjectOfType<GameplaySystem>().Get("_bootTasks");
+            Assert.Equal(new[] { typeof(TaskLoadSave), typeof(Zaltanix.Game.Scripts.Task.TaskTestIronsourceIntegration) }, boot.Select(t => t.GetType()));
+            Assert.All(boot, t => Assert.True(t.IsCompleted));
             Assert.True(_model.zones["BAKERY"].IsBuilt && !_model.zones["MEAT"].IsBuilt);
             Assert.Equal(100, _model.money);
 
@@ -198,6 +201,8 @@ namespace IdleMarket.Tests
         public void QuestsTrackTotalAndGainGoalsAndMoveOnWhenClaimed()
         {
             var quests = _c.Resolve<QuestController>();
+            var mark = (GameObject)_c.Resolve<UISystem>().mainMenu.Get("_newQuestMark");
+            var banner = (Zaltanix.IdleMarket.UI.Widgets.QuestInfoWidget)_c.Resolve<UISystem>().mainMenu.Get("_questInfo");
             int completed = 0;
             quests.SetListener(() => completed++);
             Quest current = quests.GetCurrentQuestModel();
@@ -210,7 +215,11 @@ namespace IdleMarket.Tests
             Assert.Equal(1, quests.GetCurrentQuestModel().GetProgress());
             Assert.Equal("1 /1 ", current.GetVisualProgress());
             Assert.Equal(1, completed);
+            Engine.RunFrame(0.1f);
+            Assert.True(banner.gameObject.activeSelf && mark.activeSelf);
+            Assert.Equal("Build the butcher's", banner.label.text);
 
+            _market.AddMoneyAmount(500);
             quests.Claim(null, null);
             Assert.Equal("/Quests/Claim", GameServer.Received.Last().Command);
             Quest gain = quests.GetCurrentQuestModel();
@@ -219,6 +228,9 @@ namespace IdleMarket.Tests
             _market.AddMoneyAmount(250);
             Assert.Equal(0.25f, quests.GetCurrentQuestModel().GetProgress());
             Assert.Equal("250 /1000 ", gain.GetVisualProgress());
+            _market.AddMoneyAmount(300);
+            Engine.RunFrame(0.1f);
+            Assert.False(mark.activeSelf);
 
             Quest find = quests.GetFindQuestModel("QUEST_4");
             Assert.Equal(0, _model.findQuest.progress);

@@ -23,7 +23,7 @@ using zaltanix.coreserver.controllers;
 namespace Zaltanix.IdleMarket.Market
 {
     /// <summary>
-    /// Runs the market: at start it loads the saved game or makes a new market from the data,
+    /// Runs the market: at start it runs the boot tasks, then loads the saved game or makes a new market from the data,
     /// starts the systems and pays what was earned offline; every frame it ticks them; when the
     /// market evolves it starts it again at the new evolution; it saves when the game stops.
     /// </summary>
@@ -47,8 +47,18 @@ namespace Zaltanix.IdleMarket.Market
         [Inject] private BoostersSystem _boostersSystem;
         [Inject] private UISystem _ui;
         [Inject] private CallFactory _callFactory;
+        [Inject] private zaltanix.taskmanager.TaskManager _taskManager;
+        [Inject] private DiContainer _container;
+
+        private zaltanix.taskmanager.Task[] _bootTasks;
 
         private void Start()
+        {
+            _bootTasks = new zaltanix.taskmanager.Task[] { _container.Instantiate<TaskLoadSave>(), _container.Instantiate<Zaltanix.Game.Scripts.Task.TaskTestIronsourceIntegration>() };
+            _taskManager.Run(_bootTasks, StartGame);
+        }
+
+        private void StartGame()
         {
             SaveData save = _saveSystem.Load();
             if (save != null)

@@ -183,8 +183,7 @@ namespace Zaltanix.IdleMarket.Quests
         }
 
         /// <summary>
-        /// Tests the statistic against VisualObjective, not against objective as
-        /// UpdateQuestProgress does.
+        /// Tests the statistic against objective, as UpdateQuestProgress does.
         /// </summary>
         public bool IsCurrentQuestCompleted()
         {
@@ -193,7 +192,7 @@ namespace Zaltanix.IdleMarket.Quests
             var currentQuestModel = _marketModel.currentQuest;
             var current = _marketSystem.GetStatistic(currentQuestModel.statistic);
 
-            return current >= currentQuestModel.VisualObjective;
+            return current >= currentQuestModel.objective;
         }
 
         /// <summary>

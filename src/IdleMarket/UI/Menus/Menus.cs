@@ -20,7 +20,8 @@ namespace Zaltanix.IdleMarket.UI.Menus
 {
     /// <summary>
     /// The HUD: money and gems, the buttons that open the menus, the turntable button (gone once
-    /// today's spins are used) and the quest button (marked when the current quest is done).
+    /// today's spins are used) and the quest button (marked when the current quest is done, with a
+    /// banner at the moment it gets done).
     /// </summary>
     public class MainMenu : MonoBehaviour
     {
@@ -37,10 +38,12 @@ namespace Zaltanix.IdleMarket.UI.Menus
         [SerializeField] private MarketButton _managerButton;
         [SerializeField] private MarketButton _shopButton;
         [SerializeField] private MarketButton _turntableButton;
+        [SerializeField] private QuestInfoWidget _questInfo;
 
         [Inject] private UISystem _ui;
         [Inject] private MarketSystem _marketSystem;
         [Inject] private QuestController _questController;
+        [Inject] private Zaltanix.Core.Game.AssetsProviders.IAssetProvider _assetProvider;
 
         private void Start()
         {
@@ -54,7 +57,15 @@ namespace Zaltanix.IdleMarket.UI.Menus
             _managerButton.onClick.AddListener(_ui.ShowGeneralManagerMenu);
             _shopButton.onClick.AddListener(_ui.ShowShopMenu);
             _turntableButton.onClick.AddListener(_ui.Popups.ShowTurntablePopup);
+            _questController.SetListener(ShowCompletedQuest);
             RefreshTurnTable();
+        }
+
+        private void ShowCompletedQuest()
+        {
+            var quest = _questController.GetCurrentQuestModel();
+            string text = string.Format(Language.Get(quest.Template.description, "QUEST"), (int)quest.GetTargetValueDouble());
+            _questInfo.ShowInfo(text, _assetProvider.ProvideResourceByName<Sprite>(quest.GetQuestIconStr()));
         }
 
         private void Update()
