@@ -201,13 +201,9 @@ namespace zaltanix.buildings
 
 namespace zaltanix.chests
 {
-    /// <summary>Bound with all its interfaces; the context initializes it at start.</summary>
-    public class ChestSystem : Zenject.IInitializable
+    /// <summary>Bound with all its interfaces.</summary>
+    public class ChestSystem
     {
-        public void Initialize()
-        {
-            Debug.Log("#Chests# Chest system ready");
-        }
     }
 
     public class ChestFactory : Zenject.PlaceholderFactory<zaltanix.corebase.ChestModel>

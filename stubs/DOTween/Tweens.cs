@@ -12,18 +12,12 @@ namespace DG.Tweening
     {
         Linear,
         OutBack,
-        InOutQuad,
-        OutQuad,
-        InQuad,
     }
 
     /// <summary>Accepted and ignored: rotations interpolate their Euler angles linearly.</summary>
     public enum RotateMode
     {
         Fast,
-        FastBeyond360,
-        WorldAxisAdd,
-        LocalAxisAdd,
     }
 
     public static class DOTween
@@ -209,12 +203,6 @@ namespace DG.Tweening
                     const float s = 1.70158f;
                     t -= 1;
                     return t * t * ((s + 1) * t + s) + 1;
-                case Ease.InOutQuad:
-                    return t < 0.5f ? 2 * t * t : -1 + (4 - 2 * t) * t;
-                case Ease.OutQuad:
-                    return t * (2 - t);
-                case Ease.InQuad:
-                    return t * t;
                 default:
                     return t;
             }

@@ -16,7 +16,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
         Warning,
         Log,
         Exception,
@@ -25,8 +24,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-
-        public static float time { get; internal set; }
 
         public static int frameCount { get; internal set; }
     }
@@ -71,7 +68,6 @@ namespace UnityEngine
         public static void RunFrame(float deltaTime)
         {
             Time.deltaTime = deltaTime;
-            Time.time += deltaTime;
             Time.frameCount++;
             SceneManager.Progress();
 
@@ -213,7 +209,6 @@ namespace UnityEngine
             GuiTypedName = null;
             Logs.Clear();
             Time.deltaTime = 0;
-            Time.time = 0;
             Time.frameCount = 0;
             Resetting?.Invoke();
         }

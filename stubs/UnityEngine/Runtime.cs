@@ -251,26 +251,28 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
 
-        public string CurrentState { get; private set; }
-
-        public string LastTrigger { get; private set; }
-
-        public void Play(string stateName, int layer, float normalizedTime) => CurrentState = stateName;
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+        }
 
         public void SetBool(string name, bool value) => _bools[name] = value;
 
         public bool GetBool(string name) => _bools.TryGetValue(name, out bool v) && v;
 
-        public void SetTrigger(string name) => LastTrigger = name;
+        public void SetTrigger(string name)
+        {
+        }
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
+        public void Play()
+        {
+        }
 
-        public void Play() => isPlaying = true;
-
-        public void Stop() => isPlaying = false;
+        public void Stop()
+        {
+        }
     }
 
     public class SpriteRenderer : Component

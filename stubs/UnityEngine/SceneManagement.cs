@@ -18,8 +18,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get; }
 
-        public int buildIndex => SceneManager.BuildIndexOf(name);
-
         public bool isLoaded => SceneManager.IsLoaded(name);
 
         public GameObject[] GetRootGameObjects() => Engine.RootsOfScene(name).ToArray();

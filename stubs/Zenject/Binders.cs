@@ -1,5 +1,5 @@
 // Stand-in for Zenject's fluent binders: each step of a Bind chain (WithId, To, FromInstance,
-// FromResolve, AsSingle/AsTransient, NonLazy) sets part of the one binding it was made for.
+// FromResolve, AsSingle, NonLazy) sets part of the one binding it was made for.
 using System;
 using System.Linq;
 
@@ -28,12 +28,6 @@ namespace Zenject
         public NonLazyBinder AsSingle()
         {
             binding.Single = true;
-            return this;
-        }
-
-        public NonLazyBinder AsTransient()
-        {
-            binding.Single = false;
             return this;
         }
     }

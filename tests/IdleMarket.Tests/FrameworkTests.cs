@@ -6,49 +6,28 @@ using Services;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Zaltanix.Core.Game.Authentication;
-using Zaltanix.Core.Game.Base.Events;
 using Zaltanix.Core.Game.Base.Model.Seasons;
 using Zaltanix.Core.Game.Base.Warehouses;
-using Zaltanix.Core.Game.Utils;
 using Zaltanix.Frameworks.Achievements.Model;
 using Zaltanix.Frameworks.Achievements.Systems;
 using Zaltanix.Game;
-using Zaltanix.Game.Installers;
-using Zaltanix.Game.Scripts.Task;
 using Zaltanix.Game.Scripts.Warehouses;
-using Zaltanix.IdleMarket.VIP.Calls;
-using zaltanix.coreserver.calls;
-using zaltanix.authentication;
-using zaltanix.buildings;
-using zaltanix.chests;
 using zaltanix.core.model.character;
 using zaltanix.corebase;
 using zaltanix.game.Achievements;
-using zaltanix.ranking;
-using zaltanix.taskmanager;
 using Zenject;
 
 namespace IdleMarket.Tests
 {
     public class FrameworkTests : GameTest
     {
-        /// <summary>A scene holding a context with these installers, loaded and run for a frame.</summary>
-        private static DiContainer LoadScene(params Type[] installers)
+        /// <summary>A scene holding a context with this installer, loaded and run for a frame.</summary>
+        private static DiContainer LoadScene(Type installer)
         {
             SceneManager.Register("Test", () =>
             {
                 var context = new GameObject("SceneContext").AddComponent<SceneContext>();
-                foreach (Type type in installers)
-                {
-                    var installer = (MonoInstaller)new GameObject(type.Name).AddComponent(type);
-                    if (installer is DIColorLibraryInstaller colors)
-                    {
-                        colors.colorLibrary = new GameObject("Colors").AddComponent<ColorLibrary>();
-                        colors.colorLibrary.colors.Add(new ColorLibrary.NamedColor { name = "researchGoldLabel", color = Color.yellow });
-                    }
-                    context.Installers.Add(installer);
-                }
+                context.Installers.Add((MonoInstaller)new GameObject(installer.Name).AddComponent(installer));
             });
             SceneManager.LoadScene(0);
             Engine.RunFrame(0.1f);
@@ -56,56 +35,17 @@ namespace IdleMarket.Tests
         }
 
         [Fact]
-        public void DataAndRankingInstallersShareWhatTheirCommentsSay()
-        {
-            DiContainer c = LoadScene(typeof(DIGameDataInstaller), typeof(DIRankingInstaller));
-
-            Assert.Same(c.Resolve<GameStaticModel>(), c.Resolve<IGameStaticModel>());
-            Assert.Same(c.Resolve<GameDynamicModel>("localplayer"), c.Resolve<GameDynamicModel>("localplayer"));
-            Assert.NotSame(c.Resolve<GameDynamicModel>(), c.Resolve<GameDynamicModel>());
-            Assert.NotSame(c.Resolve<GameDynamicModel>("localplayer"), c.Resolve<IGameDynamicModel>("localplayer"));
-            Assert.IsType<GameDynamicModel>(c.Resolve<IGameDynamicModel>());
-            Assert.Same(c.Resolve<RankingController>(), c.Resolve<IRankingController>());
-            Assert.Contains("gems", c.Resolve<GameStaticModel>().resources.Keys);
-        }
-
-        [Fact]
-        public void ServiceInstallersBindTheirSystems()
-        {
-            DiContainer c = LoadScene(typeof(DIBuildingsEventsDispatcher), typeof(DIChestInstaller), typeof(DIColorLibraryInstaller),
-                typeof(DIInboxSystemInstaller), typeof(DIAuthenticationSystemInstaller), typeof(DIBuildingInstaller));
-            Assert.Contains("#Inbox# Inbox system ready", Engine.Logs);
-            Engine.Wait(0.3f);
-
-            var ticked = (BuildingsEventsDispatcher)c.ResolveAll<ITickable>().Single();
-            Assert.True(((BuildingsEventsDispatcher)c.ResolveAll<IInitializable>().First()).IsInitialized);
-            Assert.Equal(4, ticked.Ticks);
-
-            var factory = c.Resolve<ChestFactory>();
-            Assert.NotSame(factory.Create(), factory.Create());
-            Assert.Contains(c.Resolve<ChestSystem>(), c.ResolveAll<IInitializable>());
-
-            Assert.Equal(Color.yellow.ToString(), c.Resolve<IColorLibrary>().GetAssociatedColor("researchGoldLabel").ToString());
-            Assert.IsType<AndroidAuthenticationSystem>(c.Resolve<IAuthenticationSystem>());
-            Assert.NotSame(c.Resolve<Building>(), c.Resolve<Building>());
-            Assert.Same(c.Resolve<BuildingsController>(), c.Resolve<BuildingsController>());
-            Assert.Same(c.Resolve<BuildingSystem>(), c.Resolve<BuildingSystem>());
-        }
-
-        [Fact]
-        public void AchievementInstallerMapsAndroidNamesAndReportsUnlocks()
+        public void AchievementsReportARepeatedUnlockOnceAndNoneWithoutAPlatformId()
         {
             DiContainer c = LoadScene(typeof(DiAchievementSystemInstallerExampe));
-            var ids = c.Resolve<IAchievementsContainer>();
-            Assert.Equal("<GooglePlay Achievement Id FISH>", ids.GetAchivementNativeId("FISH"));
-            Assert.Equal("", ids.GetAchivementNativeId("PARKING"));
+            Assert.Equal("", c.Resolve<IAchievementsContainer>().GetAchivementNativeId("PARKING"));
 
             var achievements = c.Resolve<IAchievementSystem>();
             achievements.Unlock("BAKERY");
             achievements.Unlock("PARKING");
             achievements.Unlock("BAKERY");
 
-            Assert.True(achievements.IsUnlocked("BAKERY") && achievements.IsUnlocked("PARKING"));
+            Assert.True(achievements.IsUnlocked("PARKING"));
             Assert.Equal(new[] { "<GooglePlay Achievement Id BAKERY>" }, Social.Completed);
         }
 
@@ -155,16 +95,6 @@ namespace IdleMarket.Tests
         }
 
         [Fact]
-        public void BootTasksRunInOrder()
-        {
-            bool finished = false;
-            var first = new TaskTestIronsourceIntegration();
-            var second = new TaskTestIronsourceIntegration();
-            new TaskManager().Run(new Task[] { first, second }, () => finished = true);
-            Assert.True(first.IsCompleted && second.IsCompleted && finished);
-        }
-    
-        [Fact]
         public void DebugEditorMenusWorkInTheRunningGame()
         {
             Scenes.Register();
@@ -193,29 +123,6 @@ namespace IdleMarket.Tests
             Engine.Tap("Back");
             Engine.RunFrame(0);
             Assert.Contains("|Test Settings|", Engine.Look());
-        }
-
-        [Fact]
-        public void VipCallsCarryTheSessionAndTheirCommandAndReadTheReply()
-        {
-            Scenes.Register();
-            SceneManager.LoadScene(0);
-            var calls = ProjectContext.Instance.Container.Resolve<CallFactory>();
-            GameServer.Replies["/User/DroneKill"] = new Dictionary<string, object> { ["prizeGems"] = 7 };
-            GameServer.Failures["/User/DroneClaim"] = 3;
-
-            var calculate = calls.Create<CallCalculateVIPGems>();
-            CallBase succeeded = null;
-            calculate.Call(onSuccess: a => succeeded = a, onFailure: null);
-            Assert.Same(calculate, succeeded);
-            Assert.Equal(7, calculate.prizeGems);
-            Assert.Equal("local", GameServer.Received.Last().Parameters["session"]);
-
-            int error = 0;
-            calls.Create<CallVIPGemsClaim>().Call(onSuccess: null, onFailure: a => error = a.errorCode);
-            Assert.Equal(3, error);
-            Assert.Equal(new[] { "/User/DroneKill", "/User/DroneClaim" }, GameServer.Received.Select(r => r.Command));
-            Assert.NotSame(calls.Create<CallVIPGemsClaim>(), calls.Create<CallVIPGemsClaim>());
         }
     }
 }

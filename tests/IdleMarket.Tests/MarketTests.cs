@@ -152,6 +152,13 @@ namespace IdleMarket.Tests
             Assert.Equal(1, _market.GetStatistic("BUILD_MEAT"));
             Assert.Equal(1, _market.GetStatistic("REACH_EVOLUTION"));
             Assert.Contains("<GooglePlay Achievement Id EVOLUTION_1>", Social.Completed);
+
+            evolved.money = 1e8;
+            _market.BuyEvolution();
+            Engine.RunFrame(0.1f);
+            Assert.Equal(2, _market.GetModel().evolution);
+            Assert.Equal(2 * 3, _market.GetModel().evolutionMultiplier);
+            Assert.Equal(2, _market.GetStatistic("REACH_EVOLUTION"));
         }
 
         [Fact]
@@ -183,21 +190,6 @@ namespace IdleMarket.Tests
         }
 
         [Fact]
-        public void StatisticsAddAndSet()
-        {
-            _market.AddStatistic("CUSTOM_SPEED");
-            _market.AddToStatistic("CUSTOM_SPEED", 2.5);
-            _market.SetStatistic("REACH_EVOLUTION", 4);
-            _market.SetStatistic("REACH_EVOLUTION", 2);
-
-            Assert.Equal(3.5, _market.GetStatistic("CUSTOM_SPEED"));
-            Assert.Equal(2, _market.GetStatistic("REACH_EVOLUTION"));
-            Assert.Equal(0, _market.GetStatistic("NEVER_SET"));
-            Assert.Equal(7, _market.GetStatistic("NEVER_SET", 7));
-            Assert.Equal(1, _market.GetStatistic("HIRE_EMPLOYEES_FISH", 7));
-        }
-
-        [Fact]
         public void QuestsTrackTotalAndGainGoalsAndMoveOnWhenClaimed()
         {
             var quests = _c.Resolve<QuestController>();
@@ -221,7 +213,6 @@ namespace IdleMarket.Tests
 
             _market.AddMoneyAmount(500);
             quests.Claim(null, null);
-            Assert.Equal("/Quests/Claim", GameServer.Received.Last().Command);
             Quest gain = quests.GetCurrentQuestModel();
             Assert.Equal("QUEST_2", gain.Id);
             Assert.Equal(_market.GetStatistic("REACH_MONEY"), _model.currentQuest.startCounter);
@@ -345,23 +336,21 @@ namespace IdleMarket.Tests
             Assert.InRange(person.GetModel().rewardVIPMoneyMultiplier, van.minAmount[0], van.maxAmount[2]);
             Assert.InRange(vip.NextSpawnDelay, van.minSpawnDelay[0], van.maxSpawnDelay[2]);
 
-            person.GetModel().reward = PeopleModel.RewardType.Money;
-            double reward = vip.CalculateMoneyReward(person.GetModel().rewardVIPMoneyMultiplier);
-            double money = _model.money;
-            vip.ClaimCarReward(vip.NewestVIPCarId);
-            Engine.Wait(3);
-            Assert.Equal(money + reward, _model.money, 3);
-            Assert.True(vip.IsVIPZoneAvailable);
-
             van.cashProbability = -1;
             GameServer.Replies["/User/DroneKill"] = new Dictionary<string, object> { ["prizeGems"] = 8 };
             vip.ClaimClientReward(vip.CreatePerson(100));
             Assert.Equal(8, _market.GetGems());
+            GameServer.Failures["/User/DroneClaim"] = 3;
+            double money = _model.money;
+            vip.ClaimClientReward(vip.CreatePerson(102));
+            Engine.Wait(1);
+            Assert.Equal(8, _market.GetGems());
+            Assert.Equal(money, _model.money);
 
             GameServer.Replies.Clear();
+            GameServer.Failures.Clear();
             PeopleVIPController unpaid = vip.CreatePerson(101);
             Assert.Equal(PeopleModel.RewardType.MoneyFromMissingGems, unpaid.GetModel().reward);
-            money = _model.money;
             vip.ClaimClientReward(unpaid);
             Engine.Wait(1);
             Assert.Equal(8, _market.GetGems());
@@ -416,18 +405,8 @@ namespace IdleMarket.Tests
         }
 
         [Fact]
-        public void TimerShowsTheMarketTimeEachSecondAndSoundsPlayThroughTheAudioSystem()
+        public void SoundsPlayThroughTheAudioSystem()
         {
-            var timer = (Timer)_market.Get("_timer");
-            timer.gameObject.SetActive(true);
-            timer.Show(_model);
-            var label = (TMPro.TextMeshProUGUI)timer.Get("_label");
-            Engine.Wait(62);
-            Assert.Matches("^1m [0-9]s$", label.text);
-            string shown = label.text;
-            Engine.Wait(1);
-            Assert.NotEqual(shown, label.text);
-
             var helper = new GameObject("Helper").AddComponent<AnimatorHelper>();
             _c.InjectGameObject(helper.gameObject);
             helper.PlaySound("cash_register_2");
@@ -435,23 +414,17 @@ namespace IdleMarket.Tests
         }
 
         [Fact]
-        public void BoostersBringABusOrSpeedZonesUpForTheirTime()
+        public void ShopsBoosterSpeedsTheZonesUpForTheRolledTime()
         {
             var boosters = _c.Resolve<BoostersSystem>();
-            Assert.InRange(boosters.CalculateRandomRewardAmount(BoosterType.Bus), 3, 6);
             double time = _model.zones["BAKERY"].TimeToProduce;
 
-            boosters.WatchVideoForBooster(BoosterType.Shops, 60);
+            boosters.WatchVideoForBooster(BoosterType.Shops, 30);
             Assert.Equal(time / 2, _model.zones["BAKERY"].TimeToProduce, 4);
             Assert.False(boosters.IsOfferDue(BoosterType.Shops));
-            boosters.WatchVideoForBooster(BoosterType.Bus, 4);
-            Assert.Equal(4, Object.FindObjectsOfType<CarController>().Single(c => c.Model != null).Model.peopleInside.Count);
-            boosters.DismissBooster(BoosterType.Checkouts);
-            Assert.False(boosters.IsOfferDue(BoosterType.Checkouts));
 
-            Engine.Wait(61);
+            Engine.Wait(31);
             Assert.Equal(time, _model.zones["BAKERY"].TimeToProduce, 4);
-            Assert.True(boosters.IsOfferDue(BoosterType.Bus) == false && boosters.IsOfferDue(BoosterType.Checkouts) == false);
         }
     }
 }

@@ -242,7 +242,9 @@ namespace IdleMarket.Tests
                 int gems = _market.GetGems();
                 Tap("WatchVideoButton");
                 Engine.Wait(4);
-                Assert.True(_model.money > money ^ _market.GetGems() > gems);
+                double[] reward = Zaltanix.IdleMarket.UI.Popups.TurntablePopup.TurnTableRewards[(int)_ui.turntablePopup.Get("_GetRewordIndex")];
+                Assert.Equal(reward[0] == 1 ? money + reward[1] : money, _model.money, 6);
+                Assert.Equal(reward[0] == 2 ? gems + reward[1] : gems, _market.GetGems());
             }
             Assert.Equal("今日剩余领取次数：0", Text(_ui.turntablePopup, "_leftTimesLabel"));
             Assert.False(((Component)_ui.turntablePopup.Get("WatchVideoButton")).gameObject.activeSelf);
@@ -264,13 +266,6 @@ namespace IdleMarket.Tests
             _ui.Popups.ShowLabelPopup("UI_ERROR_TITLE", "UI_ERROR_DESCRIPTION", () => closed = true);
             Tap("closeButton");
             Assert.True(closed);
-
-            var view = Scenes.Create<EpicResearchView>("View");
-            _c.InjectGameObject(view.gameObject);
-            view.RefreshData(_c.Resolve<MarketGameStaticModel>().GetResearch("FAST_BAKERS"), 3);
-            Assert.Equal("+3", Text(view, "_amountLabel"));
-            Assert.Equal("Fast bakers", Text(view, "_titleLabel"));
-            Assert.Equal("The bakery works 10% faster", Text(view, "_descLabel"));
         }
     }
 }

@@ -167,13 +167,9 @@ namespace Zaltanix.Frameworks.Statistics
 
 namespace Zaltanix.Core.Game.Base.Systems
 {
-    /// <summary>The player's inbox; built at start, it reports itself ready.</summary>
+    /// <summary>The player's inbox, built at start.</summary>
     public class CoreInBoxSystem
     {
-        public CoreInBoxSystem()
-        {
-            Debug.Log("#Inbox# Inbox system ready");
-        }
     }
 }
 
@@ -182,19 +178,12 @@ namespace Zaltanix.Core.Game.Base.Events
     /// <summary>Initialized once by its context, then ticked every frame.</summary>
     public class BuildingsEventsDispatcher : IInitializable, ITickable
     {
-        public bool IsInitialized { get; private set; }
-
-        public int Ticks { get; private set; }
-
         public void Initialize()
         {
-            IsInitialized = true;
-            Debug.Log("#Buildings# Events dispatcher initialized");
         }
 
         public void Tick()
         {
-            Ticks++;
         }
     }
 }
