@@ -7,8 +7,8 @@ using Zaltanix.IdleMarket.Cars;
 using Zaltanix.IdleMarket.Events;
 using Zaltanix.IdleMarket.Model;
 using Zaltanix.IdleMarket.People;
-using Zaltanix.IdleMarket.Quests;
 using Zaltanix.IdleMarket.PremiumResearch;
+using Zaltanix.IdleMarket.Quests;
 using Zaltanix.IdleMarket.Saves;
 using Zaltanix.IdleMarket.Tutorial;
 using Zaltanix.IdleMarket.UI;
@@ -23,9 +23,10 @@ using zaltanix.coreserver.controllers;
 namespace Zaltanix.IdleMarket.Market
 {
     /// <summary>
-    /// Runs the market: at start it runs the boot tasks, then loads the saved game or makes a new market from the data,
-    /// starts the systems and pays what was earned offline; every frame it ticks them; when the
-    /// market evolves it starts it again at the new evolution; it saves when the game stops.
+    /// Runs the market: at start it runs the boot tasks, then loads the saved game or makes a new
+    /// market from the data, starts the systems and pays what was earned offline; every frame it
+    /// ticks them; when the market evolves it starts it again at the new evolution; it saves when
+    /// the game stops.
     /// </summary>
     public class GameplaySystem : MonoBehaviour
     {
@@ -54,7 +55,11 @@ namespace Zaltanix.IdleMarket.Market
 
         private void Start()
         {
-            _bootTasks = new zaltanix.taskmanager.Task[] { _container.Instantiate<TaskLoadSave>(), _container.Instantiate<Zaltanix.Game.Scripts.Task.TaskTestIronsourceIntegration>() };
+            _bootTasks = new zaltanix.taskmanager.Task[]
+            {
+                _container.Instantiate<TaskLoadSave>(),
+                _container.Instantiate<Zaltanix.Game.Scripts.Task.TaskTestIronsourceIntegration>(),
+            };
             _taskManager.Run(_bootTasks, StartGame);
         }
 
