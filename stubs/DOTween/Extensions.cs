@@ -1,5 +1,5 @@
-// Stand-in for DOTween: the settings extensions (Append, SetId, SetEase, OnComplete, ...) and the
-// DO* shortcuts for the engine's components.
+// Stand-in for DOTween: the settings extensions (Append, SetId, SetEase, OnComplete, ...), Kill and
+// the DO* shortcuts for the engine's components.
 using System;
 using TMPro;
 using UnityEngine;
@@ -63,6 +63,12 @@ namespace DG.Tweening
 
         /// <summary>Tweens play from their creation, so this changes nothing.</summary>
         public static T Play<T>(this T t) where T : Tween => t;
+    }
+
+    public static class TweenExtensions
+    {
+        /// <summary>Stops the tween where it is; with complete, it first jumps to its end.</summary>
+        public static void Kill(this Tween t, bool complete = false) => t?.Kill(complete);
     }
 
     public static class ShortcutExtensions

@@ -1,6 +1,6 @@
-// Stand-in for the ads SDK's wrapper: a rewarded video plays at once and reports itself watched,
-// an interstitial is accepted; the distribution channel comes from Channel (the host sets it
-// from its command line). It records the consent calls.
+// Stand-in for the ads SDK's wrapper: a rewarded video plays at once and reports itself watched
+// (or skipped, when the host sets Watched false), an interstitial is accepted; the distribution
+// channel comes from Channel (the host sets it from its command line). It records the consent calls.
 using System;
 using UnityEngine;
 
@@ -20,6 +20,7 @@ namespace zaltanix.video
             Engine.Resetting += () =>
             {
                 Channel = DefaultChannel;
+                Watched = true;
                 PermissionRequested = false;
                 UserAgreed = false;
             };
@@ -27,13 +28,16 @@ namespace zaltanix.video
 
         public static string Channel { get; set; } = DefaultChannel;
 
+        /// <summary>Whether each rewarded video is reported watched to the end.</summary>
+        public static bool Watched { get; set; } = true;
+
         public static bool PermissionRequested { get; private set; }
 
         public static bool UserAgreed { get; private set; }
 
         public void ShowVideo(string placement, Action<bool> onFinished)
         {
-            onFinished?.Invoke(true);
+            onFinished?.Invoke(Watched);
         }
 
         public void ShowInsertVideo()

@@ -211,6 +211,10 @@ namespace IdleMarket.Tests
             Assert.True(banner.gameObject.activeSelf && mark.activeSelf);
             Assert.Equal("Build the butcher's", banner.label.text);
 
+            // A group quest whose template is unknown is skipped.
+            var player = _c.Resolve<MarketGameDynamicModel>("localplayer");
+            player.quests["QUEST_X"] = new QuestDynamicModel { template_id = "UNKNOWN" };
+            player.questGroups["MARKET_QUESTS"].quests.Insert(1, "QUEST_X");
             _market.AddMoneyAmount(500);
             quests.Claim(null, null);
             Quest gain = quests.GetCurrentQuestModel();
@@ -222,6 +226,13 @@ namespace IdleMarket.Tests
             _market.AddMoneyAmount(300);
             Engine.RunFrame(0.1f);
             Assert.False(mark.activeSelf);
+
+            // A drop the server refuses keeps the quest and reports the failure.
+            GameServer.Failures["/Quests/Delete"] = 1;
+            int ok = 0, cancelled = 0;
+            quests.DeleteCurQuest(call => ok++, call => cancelled++);
+            Assert.Equal((0, 1), (ok, cancelled));
+            Assert.Equal(0.55f, quests.GetCurrentQuestModel().GetProgress(), 4);
 
             Quest find = quests.GetFindQuestModel("QUEST_4");
             Assert.Equal(0, _model.findQuest.progress);

@@ -139,6 +139,16 @@ namespace IdleMarket.Tests
             Assert.Equal("Finish the quest to receive its reward", Text(_ui.labelPopup, "_descriptionLabel"));
             Tap("closeButton");
 
+            // A claim the server refuses pays nothing and keeps the quest.
+            GameServer.Failures["/Quests/Claim"] = 1;
+            Tap("questsButton");
+            Tap("claimButton");
+            Tap("ReceiveButton");
+            Engine.Wait(1);
+            Assert.Equal(1000 - 150, _model.money);
+            Assert.Equal("Build the butcher's", Text(item, "_questDesc"));
+            GameServer.Failures.Clear();
+
             Tap("questsButton");
             Tap("claimButton");
             Tap("ReceiveButton");
@@ -147,6 +157,15 @@ namespace IdleMarket.Tests
             Assert.Equal("Earn 1000 coins", Text(item, "_questDesc"));
 
             _market.AddMoneyAmount(1000);
+            // A skipped video claims nothing.
+            zaltanix.video.VideoAdSystem.Watched = false;
+            Tap("questsButton");
+            Tap("claimButton");
+            Tap("WatchVideoButton");
+            Assert.Equal(0, _market.GetGems());
+            Assert.DoesNotContain(GameServer.Received, r => r.Command == "/Quests/Claim" && (string)r.Parameters["quest"] == "QUEST_2");
+            zaltanix.video.VideoAdSystem.Watched = true;
+
             Tap("questsButton");
             Tap("claimButton");
             Tap("WatchVideoButton");

@@ -51,6 +51,13 @@ namespace IdleMarket.Tests
 
             Engine.Wait(0.6f);
             Assert.False(widget.gameObject.activeSelf);
+
+            // A message shown while the banner is hiding stays its own 2 s.
+            widget.ShowInfo("Build the bakery", null);
+            Engine.Wait(2.1f);
+            widget.ShowInfo("Earn 1000 coins", null);
+            Engine.Wait(1);
+            Assert.True(widget.gameObject.activeSelf);
         }
 
         [Fact]

@@ -58,9 +58,9 @@ namespace Zaltanix.IdleMarket.Quests
                 return;
             }
 
-            UpdateQuestProgress();
-
             _currentQuestModel = _questsWarehouse.Find(_marketModel.currentQuest.currentQuestId);
+
+            UpdateQuestProgress();
 
             // Si la quest local ya está claimeada, avanzar
             if (_currentQuestModel != null && _currentQuestModel.IsClaimed)
@@ -115,9 +115,9 @@ namespace Zaltanix.IdleMarket.Quests
         }
 
         /// <summary>
-        /// Claims the quest id stored in the model. On a reply the controller advances to the next
-        /// open quest before the caller's callback runs, so the callback already sees the new
-        /// current quest.
+        /// Claims the quest id stored in the model. On the server's OK the controller advances to
+        /// the next open quest before the caller's callback runs, so the callback already sees the
+        /// new current quest; on a failure it stays on the quest and the cancel callback runs.
         /// </summary>
         public void Claim(Action<CallQuestsClaim> OnOk, Action<CallQuestsClaim> OnCancel)
         {
@@ -131,14 +131,13 @@ namespace Zaltanix.IdleMarket.Quests
             },
                 rq =>
                 {
-                    NextQuest();
-                    OnOk?.Invoke((CallQuestsClaim)rq);
+                    OnCancel?.Invoke((CallQuestsClaim)rq);
                 });
         }
 
         /// <summary>
         /// Deletes the quest id stored in the model. It advances to the next quest before invoking
-        /// the callback, as Claim does.
+        /// the callback, or calls the cancel callback on a failure, as Claim does.
         /// </summary>
         public void DeleteCurQuest(Action<CallQuestsDelete> OnOk, Action<CallQuestsDelete> OnCancel)
         {
@@ -152,15 +151,14 @@ namespace Zaltanix.IdleMarket.Quests
             },
                 rq =>
                 {
-                    NextQuest();
-                    OnOk?.Invoke((CallQuestsDelete)rq);
+                    OnCancel?.Invoke((CallQuestsDelete)rq);
                 });
         }
 
         /// <summary>
         /// Walks the group in stored order and starts the first quest that is neither completed nor
-        /// claimed. If none is left, the current quest becomes null while the model fields keep the
-        /// last quest's values.
+        /// claimed, skipping ids whose template is unknown. If none is left, the current quest
+        /// becomes null while the model fields keep the last quest's values.
         /// </summary>
         public void NextQuest()
         {
@@ -171,7 +169,7 @@ namespace Zaltanix.IdleMarket.Quests
             {
                 var q = _questsWarehouse.Find(id);
 
-                if (!q.IsCompleted && !q.IsClaimed)
+                if (q != null && !q.IsCompleted && !q.IsClaimed)
                 {
                     StartQuest(q);
                     UpdateQuestProgress();
@@ -363,6 +361,7 @@ namespace Zaltanix.IdleMarket.Quests
 
             _marketModel.currentQuest.currentQuestId = q.Id;
             _marketModel.currentQuest.context = q.GoalContext[0];
+            _marketModel.currentQuest.progress = 0;
 
             var parameter = q.GetParameter(0);
             var targetValueDouble = q.GetTargetValueDouble(0);

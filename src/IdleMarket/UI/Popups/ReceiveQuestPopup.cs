@@ -127,6 +127,12 @@ namespace Zaltanix.IdleMarket.UI.Popups
 
         private void OnVideoFinished(bool success)
         {
+            if (!success)
+            {
+                _uiSystem.Popups.HideCurrentPopup();
+                return;
+            }
+
             isVideo = true;
             _questController.Claim(OnClaimedOk, OnClaimedFail);
         }

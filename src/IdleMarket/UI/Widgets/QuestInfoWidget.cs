@@ -16,6 +16,7 @@ namespace Zaltanix.IdleMarket.UI.Widgets
         public RectTransform rectTransform;
 
         private Coroutine _waitAndHideCoroutine;
+        private Sequence _hideSequence;
 
         private const float DURATION = 0.2f;
         private const float POSITION_Y = -220f;
@@ -26,12 +27,13 @@ namespace Zaltanix.IdleMarket.UI.Widgets
             label.text = text;
             icon.sprite = sprite;
             // A new message restarts the 2 s timer, so rapid calls extend the display instead of
-            // hiding it early.
+            // hiding it early; a hide still playing is stopped before it deactivates the banner.
             if (_waitAndHideCoroutine != null)
             {
                 StopCoroutine(_waitAndHideCoroutine);
                 _waitAndHideCoroutine = null;
             }
+            _hideSequence?.Kill();
             Show();
             // Show has just activated this object, so this is false only when a parent is
             // inactive; StartCoroutine would fail there, so the banner is hidden instead.
@@ -80,6 +82,7 @@ namespace Zaltanix.IdleMarket.UI.Widgets
             seq.Append(canvasGroup.DOFade(0, DURATION));
             seq.SetEase(Ease.OutBack);
             seq.OnComplete(HideInmediatly);
+            _hideSequence = seq;
         }
 
         public void HideInmediatly()
