@@ -31,9 +31,8 @@ namespace Zaltanix.Game
             Container.Bind<GameDynamicModel>().WithId("localplayer").AsSingle().NonLazy();
             Container.Bind<GameDynamicModel>();
 
-            // Has its own AsSingle, so it is a separate instance from the concrete "localplayer"
-            // binding.
-            Container.Bind<zaltanix.corebase.IGameDynamicModel>().WithId("localplayer").To<GameDynamicModel>().AsSingle().NonLazy();
+            // Resolves the concrete "localplayer" binding, so both share the one model.
+            Container.Bind<zaltanix.corebase.IGameDynamicModel>().WithId("localplayer").To<GameDynamicModel>().FromResolve("localplayer").NonLazy();
 
             // The unnamed interface resolves through the unnamed concrete binding, which creates a
             // fresh model each time.

@@ -50,10 +50,11 @@ namespace Zenject
             return this;
         }
 
-        /// <summary>Gives whatever the unnamed binding of the To type gives, looked up at each resolve.</summary>
-        public ScopeBinder FromResolve()
+        /// <summary>Gives whatever the binding of the To type with that id (none: the unnamed one) gives, looked up at each resolve.</summary>
+        public ScopeBinder FromResolve(object subIdentifier = null)
         {
             binding.FromResolve = true;
+            binding.ResolveId = subIdentifier;
             return this;
         }
     }

@@ -34,6 +34,7 @@ namespace Zenject
         internal bool HasInstance;
         internal object Instance;
         internal bool FromResolve;
+        internal object ResolveId;
         internal Type FactoryValue;
         internal bool Single;
         internal bool NonLazy;
@@ -151,11 +152,11 @@ namespace Zenject
             }
             else if (binding.FromResolve)
             {
-                if (binding.Id == null && binding.Contracts.Contains(binding.Concrete))
+                if (Equals(binding.Id, binding.ResolveId) && binding.Contracts.Contains(binding.Concrete))
                 {
                     throw new ZenjectException($"'{binding.Concrete}' is bound FromResolve to itself");
                 }
-                result = Resolve(binding.Concrete, null, injectee);
+                result = Resolve(binding.Concrete, binding.ResolveId, injectee);
             }
             else
             {

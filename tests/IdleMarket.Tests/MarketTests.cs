@@ -66,6 +66,7 @@ namespace IdleMarket.Tests
             var boot = (zaltanix.taskmanager.Task[])Object.FindObjectOfType<GameplaySystem>().Get("_bootTasks");
             Assert.Equal(new[] { typeof(TaskLoadSave), typeof(Zaltanix.Game.Scripts.Task.TaskTestIronsourceIntegration) }, boot.Select(t => t.GetType()));
             Assert.All(boot, t => Assert.True(t.IsCompleted));
+            Assert.Same(_c.Resolve<Zaltanix.Game.GameDynamicModel>("localplayer"), _c.Resolve<zaltanix.corebase.IGameDynamicModel>("localplayer"));
             Assert.True(_model.zones["BAKERY"].IsBuilt && !_model.zones["MEAT"].IsBuilt);
             Assert.Equal(100, _model.money);
 

@@ -255,6 +255,13 @@ namespace IdleMarket.Tests
         {
             _market.DisableCarSpawn();
             Tap("turntableButton");
+            // A skipped video spins nothing.
+            zaltanix.video.VideoAdSystem.Watched = false;
+            Tap("WatchVideoButton");
+            Engine.Wait(4);
+            Assert.Equal("今日剩余领取次数：6", Text(_ui.turntablePopup, "_leftTimesLabel"));
+            zaltanix.video.VideoAdSystem.Watched = true;
+
             for (int spin = 0; spin < 6; spin++)
             {
                 double money = _model.money;

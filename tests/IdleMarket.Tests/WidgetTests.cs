@@ -85,6 +85,13 @@ namespace IdleMarket.Tests
             EasyTouch.Swipe(new Vector2(500, 500), new Vector2(-100000, -100000));
             Engine.Wait(1);
             Assert.Equal(new Vector3(10, 20, 10).ToString(), camera.transform.position.ToString());
+
+            // A destroyed camera no longer follows the swipes.
+            Object.Destroy(camera);
+            Engine.RunFrame(0.1f);
+            EasyTouch.Swipe(new Vector2(500, 500), new Vector2(600, 600));
+            Engine.Wait(1);
+            Assert.Equal(new Vector3(10, 20, 10).ToString(), camera.transform.position.ToString());
         }
     }
 }

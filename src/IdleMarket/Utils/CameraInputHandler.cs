@@ -194,6 +194,11 @@ namespace Zaltanix.IdleMarket.Utils
             Initialize();
         }
 
+        private void OnDestroy()
+        {
+            UnSubscribeToEvents();
+        }
+
         private void OnDrawGizmos()
         {
             // Recomputed here because gizmos draw in the editor before Start has run.

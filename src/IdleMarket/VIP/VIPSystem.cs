@@ -499,11 +499,11 @@ namespace Zaltanix.IdleMarket.VIP
         {
             var cashProbability = vipTemplate.cashProbability;
         
-            // The integer Range is 0 to 99 inclusive, and the check is <=, so cashProbability 30
-            // gives money on 31 of 100 rolls.
+            // The integer Range is 0 to 99 inclusive, so cashProbability 30 gives money on 30 of
+            // 100 rolls.
             var randomProbability = UnityEngine.Random.Range(0, 100);
 
-            if (randomProbability <= cashProbability)
+            if (randomProbability < cashProbability)
             {
                 return PeopleModel.RewardType.Money;
             }

@@ -79,8 +79,7 @@ namespace Zaltanix.IdleMarket.UI.Popups
             if (IsAfterDay())
                 signNum = 0;
 
-            if (signNum >= 6)
-                WatchVideoButton.gameObject.SetActive(false);
+            WatchVideoButton.gameObject.SetActive(signNum < 6);
             
             _leftTimesLabel.text = "今日剩余领取次数：" + (6 - signNum);
 
@@ -135,6 +134,9 @@ namespace Zaltanix.IdleMarket.UI.Popups
 
         private void OnVideoFinished(bool success)
         {
+            if (!success)
+                return;
+
             _turnTable.transform.rotation = new Quaternion(0, 0, 0, 0);
             _turnTable.DOLocalRotate(new Vector3(0, 0, GetReward()), 3, RotateMode.Fast).SetUpdate(true).OnComplete(() =>
             {
