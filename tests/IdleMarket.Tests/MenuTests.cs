@@ -6,6 +6,7 @@ using UnityEngine;
 using Xunit;
 using Zaltanix.IdleMarket;
 using Zaltanix.IdleMarket.Boosters;
+using Zaltanix.IdleMarket.Generators;
 using Zaltanix.IdleMarket.Market;
 using Zaltanix.IdleMarket.Model;
 using Zaltanix.IdleMarket.PremiumResearch;
@@ -204,6 +205,10 @@ namespace IdleMarket.Tests
 
             Tap("buildingsTab");
             Assert.True(((Transform)_ui.officeManagerMenu.Get("_buildings")).Find("FISH row").gameObject.activeSelf);
+
+            // A market with no built shop has no row to mark.
+            foreach (GeneratorModel zone in _model.zones.Values.Where(z => z.isShop)) zone.level = 0;
+            Assert.Null(Record.Exception(() => products.Show(_model)));
         }
 
         [Fact]

@@ -477,8 +477,8 @@ namespace Zaltanix.IdleMarket.Market
             GeneratorModel shop = _model.zones[zone];
             double cost = shop.GetCostNextEmployee();
 
-            // This needs strictly more money than the cost. Even when the purchase fails, the
-            // events and statistics below still fire.
+            // This needs strictly more money than the cost. When the purchase fails, the events
+            // and statistics below do not fire.
             if (_model.money > cost)
             {
                 _model.money -= cost;
@@ -488,6 +488,10 @@ namespace Zaltanix.IdleMarket.Market
                 // The controller is re-initialised after the refresh, so it picks up the new
                 // employee count.
                 _model.generatorControllers[zone].Init(shop);
+            }
+            else
+            {
+                return;
             }
 
             if (zone == "PARKING")

@@ -50,7 +50,7 @@ namespace Zaltanix.IdleMarket.UI.Evolution
 
 		public void Select(int evolutionLevel, float duration = 0.4f)
 		{
-			_nodes[evolutionLevel].AsActive(0.4f);
+			_nodes[evolutionLevel].AsActive(duration);
 			_paginationIndicator.ActivateNode(evolutionLevel, duration);
 			// evolutionLevel must index _nodes. The scroll target is level over max, so level 2 of
 			// max 4 scrolls to 0.5.

@@ -95,10 +95,10 @@ namespace Zaltanix.IdleMarket.UI.OfficeManager
 			}
 
 			// If one row is both highest and lowest, as with a single built shop or all shops
-			// equal, it gets no mark instead of two.
+			// equal, it gets no mark instead of two; with no built shop there is no row.
 			if (productOverviewWithHighestProduction == productOverviewWithLowestProduction)
 			{
-				productOverviewWithHighestProduction.AsNormalProduct();
+				productOverviewWithHighestProduction?.AsNormalProduct();
 			}
 			else
 			{

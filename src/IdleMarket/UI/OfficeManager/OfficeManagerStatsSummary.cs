@@ -157,7 +157,7 @@ namespace Zaltanix.IdleMarket.UI.OfficeManager
 			}
 			
 			// Average queue per built checkout. For example, 7 people over 2 checkouts gives 3.5.
-			return (float)peopleInQueue / cashiers;
+			return cashiers == 0 ? 0 : (float)peopleInQueue / cashiers;
 		}
 
 		private float CalculateWaitTimeInCashier()
@@ -179,7 +179,7 @@ namespace Zaltanix.IdleMarket.UI.OfficeManager
 			}
 
 			// A plain mean of the per-checkout times, not weighted by queue size.
-			return waitTime / cashiers;
+			return cashiers == 0 ? 0 : waitTime / cashiers;
 		}
 	}
 }

@@ -162,13 +162,11 @@ namespace Zaltanix.IdleMarket.UI.Widgets
                 var call = _zenject.Resolve<CallLevelUpPremium>();
                 call.templateId = _staticModel.id;
                 call.time = _serverTimeController.Time;
-                // This index runs before the max-level check, so at level == max_level the prices
-                // row must still have max_level + 1 entries or this throws.
-                call.gems = (int)_staticModel.prices[0][level];
                 // At max level nothing is sent and no popup is shown; the click does nothing.
                 if (level != _staticModel.max_level)
                 {
                     var resourceAmount = (int)_staticModel.prices[0][level];
+                    call.gems = resourceAmount;
                     var resourceId = _marketGameStaticModel.GetPremiumResourceId();
                     _uiSystem.Popups.ShowWaitingServerResponsePopup();  
                     // The waiting popup shown above is closed on both success and failure, so each
