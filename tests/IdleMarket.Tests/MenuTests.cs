@@ -286,6 +286,12 @@ namespace IdleMarket.Tests
         public void ShopVideoPackPaysAndMovesOnAndLabelPopupClosesWithItsAction()
         {
             Tap("shopButton");
+            // A skipped video pays nothing.
+            zaltanix.video.VideoAdSystem.Watched = false;
+            Tap("GEMS_VIDEO_1");
+            Assert.Equal(0, _market.GetGems());
+            zaltanix.video.VideoAdSystem.Watched = true;
+
             Tap("GEMS_VIDEO_1");
             Assert.Equal(5, _market.GetGems());
             Assert.Equal(1, PlayerPrefs.GetInt("curshopindex"));

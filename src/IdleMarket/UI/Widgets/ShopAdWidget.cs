@@ -68,6 +68,9 @@ public class ShopAdWidget : MonoBehaviour
         if(_inAppStaticModel != null) {
             // Everything in the callback runs only after the video system invokes it.
             _videoSystem.ShowVideo(VideoAdSystem.SHOP, (success) => {
+                if (!success) {
+                    return;
+                }
                 Debug.Log("看广告结束，添加钻石");
                 _uiSystem.Popups.HideCurrentPopup();
 
