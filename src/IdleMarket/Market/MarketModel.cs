@@ -95,7 +95,7 @@ namespace Zaltanix.IdleMarket.Market
         }
 
         /// <summary>The selling point before this shop in build order; null for the first one.</summary>
-        public GeneratorModel FindPreviousBuiltSellingPoint(GeneratorModel shop)
+        public GeneratorModel FindPreviousSellingPoint(GeneratorModel shop)
         {
             GeneratorModel previous = null;
             foreach (GeneratorModel zone in zones.Values)

@@ -105,12 +105,12 @@ namespace Zaltanix.IdleMarket.Market
             if (GameDynamicModel.GetPremiumResearch("GENERAL_MANAGER") == null ||
                GameDynamicModel.GetPremiumResearch("GENERAL_MANAGER").level == 0)
             {
-                SetStatistic("MANAAGER_OFFLINE", 2);
+                SetStatistic(QuestConstants.MANAAGER_OFFLINE, 2);
                 return 0;
             }
             else
             {
-                SetStatistic("MANAAGER_OFFLINE", (GameDynamicModel.GetPremiumResearch("GENERAL_MANAGER").level * 2) + 2);
+                SetStatistic(QuestConstants.MANAAGER_OFFLINE, (GameDynamicModel.GetPremiumResearch("GENERAL_MANAGER").level * 2) + 2);
                 return GameDynamicModel.GetPremiumResearch("GENERAL_MANAGER").level;
             }
         }
@@ -118,7 +118,7 @@ namespace Zaltanix.IdleMarket.Market
         public const int PRO_MANAGER_TIME = 60 * 60 * 10;
         public const int FREE_MANAGER_TIME = 60 * 60 * 2;
 
-        public double GetTotalMoneyPerMinite()
+        public double GetTotalMoneyPerMinute()
         {
             return _model.TotalProductionPerMinute;
         }
@@ -260,7 +260,7 @@ namespace Zaltanix.IdleMarket.Market
             return _model.money;
         }
 
-        public int GetAvaiableZones()
+        public int GetAvailableZones()
         {
             return _model.shopsBuilded;
         }
@@ -324,7 +324,7 @@ namespace Zaltanix.IdleMarket.Market
             GeneratorModel shop = GetGeneratorModel(shopId);
             // A shop with no previous selling point is unlocked. Because of ?? true, a missing
             // shop id counts as unlocked too.
-            return _model.FindPreviousBuiltSellingPoint(shop)?.IsBuilt ?? true;
+            return _model.FindPreviousSellingPoint(shop)?.IsBuilt ?? true;
         }
 
         public GeneratorModel GetParkingModel()
@@ -342,7 +342,7 @@ namespace Zaltanix.IdleMarket.Market
             // statistics, and both must stay in step.
             _model.evolution = 2;
             _model.shopsBuilded = 4;
-            SetStatistic("REACH_EVOLUTION", _model.evolution);
+            SetStatistic(QuestConstants.REACH_EVOLUTION, _model.evolution);
 
             bakeryModel.level = 1;
             meatModel.level = 1;
@@ -364,7 +364,7 @@ namespace Zaltanix.IdleMarket.Market
 
             _model.evolution = 0;
             _model.shopsBuilded = 1;
-            SetStatistic("REACH_EVOLUTION", 0);
+            SetStatistic(QuestConstants.REACH_EVOLUTION, 0);
 
             bakeryModel.level = 0;
             meatModel.level = 0;
@@ -386,7 +386,7 @@ namespace Zaltanix.IdleMarket.Market
             var price = generatorModel.GetLevelUpPriceForLevel(pastLevel);
 
 
-            // If zone has enough money available
+            // If the market has enough money available
             if (_model.money >= price)
             {
                 _model.money -= price;
@@ -438,7 +438,7 @@ namespace Zaltanix.IdleMarket.Market
                         // The last character of the checkout id is read as its number. That
                         // character must be a digit, otherwise Convert.ToInt32 throws.
                         int number = Convert.ToInt32(zone.Substring(zone.Length - 1, 1));
-                        SetStatistic("CASHIER_HIRE", number);
+                        SetStatistic(QuestConstants.CASHIER_HIRE, number);
                     }
                     else
                     {
@@ -497,7 +497,7 @@ namespace Zaltanix.IdleMarket.Market
             if (zone == "PARKING")
             {
                 MessageBus.Notify(new ParkingUpgradedEvent());
-                SetStatistic("REACHPARKING_LEVEL", shop.TotalEmployees);
+                SetStatistic(QuestConstants.REACHPARKING_LEVEL, shop.TotalEmployees);
             }
             else
             {
@@ -555,15 +555,15 @@ namespace Zaltanix.IdleMarket.Market
         }
 
         /// <summary>
-        /// Takes the first waiting person who has not yet visited zoneId out of the queue. It
+        /// Takes the first waiting person who has not yet visited zoneBitId out of the queue. It
         /// returns null when there is none, and no one is removed in that case.
         /// </summary>
-        public PeopleController GetCustomer(int zoneId)
+        public PeopleController GetCustomer(int zoneBitId)
         {
             for (int i = 0; i < _model.queueNextZone.Count; i++)
             {
                 var ctrl = PeopleSystem.GetControllerFor(_model.queueNextZone[i]);
-                if (ctrl != null && !ctrl.HasVisited(zoneId))
+                if (ctrl != null && !ctrl.HasVisited(zoneBitId))
                 {
                     _model.queueNextZone.RemoveAt(i);
                     return ctrl;
@@ -641,7 +641,7 @@ namespace Zaltanix.IdleMarket.Market
         public void AddMoneyAmount(double money)
         {
             _model.money += money;
-            AddToStatistic("REACH_MONEY", money);
+            AddToStatistic(QuestConstants.REACH_MONEY, money);
             MessageBus.Notify(new MoneyAddedEvent(money, _model.money));
         }
 
@@ -704,7 +704,7 @@ namespace Zaltanix.IdleMarket.Market
             StartCoroutine(_view.RefreshDecorations(onCompleted));
         }
 
-        public void RefresGeneratorVisual(string zone)
+        public void RefreshGeneratorVisual(string zone)
         {
             var generatorModel = _model.zones[zone];
 
@@ -831,7 +831,7 @@ namespace Zaltanix.IdleMarket.Market
         {
             if (startTimestamp >= endTimestamp)
             {
-                return 0.0f;
+                return 0;
             } 
 
             int managerTime = GeneralManagerTime;
@@ -856,8 +856,8 @@ namespace Zaltanix.IdleMarket.Market
             // Offline earnings are split into up to four segments: with the manager and the video
             // boost, with the manager only, then, once manager time runs out, with and without the
             // boost.
-            int timeToSimulateVideoMultiplayer = 0;
-            int timeToSimulateNoVideoMultiplayer = 0;
+            int boostedTimeToSimulate = 0;
+            int boostedTimeToSimulateWithoutManager = 0;
 
             // Money banked before the simulation is carried into the total.
             double earnedMoney = _model.moneyPending;
@@ -879,13 +879,13 @@ namespace Zaltanix.IdleMarket.Market
             // computed.
             _model.customersServed += effectiveCheckoutCustomers;
 
-            // Create a clone of the clients that can can pass through each zone for both video and no-video situations
+            // Create a clone of the clients that can can pass through each zone for the time with the manager and the time after it
             Dictionary<string, int> effectiveClientsLeft = new Dictionary<string, int>();
-            Dictionary<string, int> effectiveClientsLeftNoVideo = new Dictionary<string, int>();
+            Dictionary<string, int> effectiveClientsLeftWithoutManager = new Dictionary<string, int>();
             foreach (var zone in _model.zones)
             {
                 effectiveClientsLeft[zone.Key] = effectiveCheckoutCustomers;
-                effectiveClientsLeftNoVideo[zone.Key] = 1;
+                effectiveClientsLeftWithoutManager[zone.Key] = 1;
             }
 
           
@@ -893,13 +893,13 @@ namespace Zaltanix.IdleMarket.Market
             if (videoDuration >= timeToSimulate)
             {
                 // The boost covers the whole manager span, so no unboosted manager time is left.
-                timeToSimulateVideoMultiplayer = timeToSimulate;
+                boostedTimeToSimulate = timeToSimulate;
                 timeToSimulate = 0;
             }
             else
             {
-                timeToSimulateVideoMultiplayer = videoDuration;
-                timeToSimulate -= timeToSimulateVideoMultiplayer;
+                boostedTimeToSimulate = videoDuration;
+                timeToSimulate -= boostedTimeToSimulate;
             }
 
             // These branches size the boosted part of the post-manager time. When the boost
@@ -907,13 +907,13 @@ namespace Zaltanix.IdleMarket.Market
             // part is zeroed.
             if (videoDuration >= totalTime)
             {
-                timeToSimulateNoVideoMultiplayer = totalTime - timeToSimulateVideoMultiplayer;
+                boostedTimeToSimulateWithoutManager = totalTime - boostedTimeToSimulate;
                 timeToSimulateWithoutManager = 0;
             }
             else if (videoDuration > managerTime)
             {
-                timeToSimulateNoVideoMultiplayer = videoDuration - timeToSimulateVideoMultiplayer;
-                timeToSimulateWithoutManager -= timeToSimulateNoVideoMultiplayer;
+                boostedTimeToSimulateWithoutManager = videoDuration - boostedTimeToSimulate;
+                timeToSimulateWithoutManager -= boostedTimeToSimulateWithoutManager;
             }
 
             // Simulate production
@@ -922,33 +922,33 @@ namespace Zaltanix.IdleMarket.Market
                 // Simulate exact amount of units produced while manager was active
                 if (timeToSimulate == 0)
                 {
-                    earnedMoney += CalculateProduction(timeToSimulateVideoMultiplayer, effectiveClientsLeft, true);
+                    earnedMoney += CalculateProduction(boostedTimeToSimulate, effectiveClientsLeft, true);
                 }
-                else if (timeToSimulateVideoMultiplayer == 0)
+                else if (boostedTimeToSimulate == 0)
                 {
                     earnedMoney += CalculateProduction(timeToSimulate, effectiveClientsLeft);
 
                 }
                 else
                 {
-                    earnedMoney += CalculateProduction(timeToSimulateVideoMultiplayer, effectiveClientsLeft, true);
+                    earnedMoney += CalculateProduction(boostedTimeToSimulate, effectiveClientsLeft, true);
                     earnedMoney += CalculateProduction(timeToSimulate, effectiveClientsLeft);
                 }
 
                 // And simulate exact amount of units produced while manager time finished
-                if (timeToSimulateNoVideoMultiplayer == 0)
+                if (boostedTimeToSimulateWithoutManager == 0)
                 {
-                    earnedMoney += CalculateProduction(timeToSimulateWithoutManager, effectiveClientsLeftNoVideo);
+                    earnedMoney += CalculateProduction(timeToSimulateWithoutManager, effectiveClientsLeftWithoutManager);
                 }
                 else if (timeToSimulateWithoutManager == 0)
                 {
-                    earnedMoney += CalculateProduction(timeToSimulateNoVideoMultiplayer, effectiveClientsLeftNoVideo, true);
+                    earnedMoney += CalculateProduction(boostedTimeToSimulateWithoutManager, effectiveClientsLeftWithoutManager, true);
 
                 }
                 else
                 {
-                    earnedMoney += CalculateProduction(timeToSimulateNoVideoMultiplayer, effectiveClientsLeftNoVideo, true);
-                    earnedMoney += CalculateProduction(timeToSimulateWithoutManager, effectiveClientsLeftNoVideo);
+                    earnedMoney += CalculateProduction(boostedTimeToSimulateWithoutManager, effectiveClientsLeftWithoutManager, true);
+                    earnedMoney += CalculateProduction(timeToSimulateWithoutManager, effectiveClientsLeftWithoutManager);
                 }
                 
             }
@@ -957,16 +957,16 @@ namespace Zaltanix.IdleMarket.Market
                 // Simulate exact amount of units produced while manager was active
                 if (timeToSimulate == 0)
                 {
-                    earnedMoney += CalculateProduction(timeToSimulateVideoMultiplayer, effectiveClientsLeft, true);
+                    earnedMoney += CalculateProduction(boostedTimeToSimulate, effectiveClientsLeft, true);
                 }
-                else if (timeToSimulateVideoMultiplayer == 0)
+                else if (boostedTimeToSimulate == 0)
                 {
                     earnedMoney += CalculateProduction(timeToSimulate, effectiveClientsLeft);
 
                 }
                 else
                 {
-                    earnedMoney += CalculateProduction(timeToSimulateVideoMultiplayer, effectiveClientsLeft, true);
+                    earnedMoney += CalculateProduction(boostedTimeToSimulate, effectiveClientsLeft, true);
                     earnedMoney += CalculateProduction(timeToSimulate, effectiveClientsLeft);
                 }
             }
@@ -975,7 +975,7 @@ namespace Zaltanix.IdleMarket.Market
             // should left using the checkouts.
             clientsLeft += (int)Math.Round(totalSlotsPerMinute);
 
-            // Finally populate the market up to the point it can handle, only if the video time is not still active
+            // Finally populate the market up to the point it can handle, only if the manager covered the whole time away
             PopulateMarket(clientsLeft, ref earnedMoney, !completeSimulation);
 
             return earnedMoney;
@@ -1010,7 +1010,7 @@ namespace Zaltanix.IdleMarket.Market
                         if (unitsProduced <= 0)
                         {
                             // The employee finishes nothing in this span, so its countdown only
-                            // advances. It may go negative when the span exactly ends the unit.
+                            // advances. It goes negative when the span ends the unit in progress but not another.
                             employee.timeToEndProduction -= timeToProduce;
                         }
                         else
@@ -1023,25 +1023,23 @@ namespace Zaltanix.IdleMarket.Market
                         }
                     }
 
-                    // Adjust the number of units made by this employee depending on the minimum between he units produced 
+                    // Adjust the number of units made by this shop's employees depending on the minimum between the units produced 
                     // and the max amount of clients that can pass through the generator
 
-                    int minimunUnits = Math.Min(numUnitsProduced, effectiveClientLeft[generator.Key]);
-                    effectiveClientLeft[generator.Key] -= minimunUnits;
+                    int minimumUnits = Math.Min(numUnitsProduced, effectiveClientLeft[generator.Key]);
+                    effectiveClientLeft[generator.Key] -= minimumUnits;
 
-                    double multiplier = 0;
+                    double unitValue = 0;
 
                     if (!videoActive)
                     {
-                        multiplier = generatorModel.GetCurrentProductionWithNoVideo();
+                        unitValue = generatorModel.GetCurrentProductionWithNoVideo();
                     } 
                     else
                     {
-                        multiplier = generatorModel.GetCurrentProductionWithVideo();
+                        unitValue = generatorModel.GetCurrentProductionWithVideo();
                     }
-                    double earned = minimunUnits * multiplier;
-
-                    moneyEarned += earned;
+                    moneyEarned += minimumUnits * unitValue;
                 }                
             }
 
@@ -1147,10 +1145,10 @@ namespace Zaltanix.IdleMarket.Market
                         }
                     }
 
-                    int checkoutIndex = UnityEngine.Random.Range(0, 100);
+                    int checkoutRoll = UnityEngine.Random.Range(0, 100);
                     // About 40% of placed people go straight to a checkout queue, and the rest
                     // start in the wait zone. An empty checkout list makes the modulo below throw.
-                    if (checkoutIndex < 40)
+                    if (checkoutRoll < 40)
                     {
                         // Queues are spread round-robin by the client index.
                         int spot = i % createdCheckouts.Count;
@@ -1236,9 +1234,9 @@ namespace Zaltanix.IdleMarket.Market
             return carController.Model.peopleInside;
         }
 
-        public void PeopleDispatched(int id, double v)
+        public void PeopleDispatched(int id, double value)
         {
-            PeopleSystem.AddValueTo(id, v);
+            PeopleSystem.AddValueTo(id, value);
             EnterWaitZone(id);
         }
 
@@ -1279,10 +1277,10 @@ namespace Zaltanix.IdleMarket.Market
 
         public void DeleteAllGenerators()
         {
-            foreach (GeneratorControllerBase genbae in _model.generatorControllers.Values)
+            foreach (GeneratorControllerBase controller in _model.generatorControllers.Values)
             {
-                genbae.Reset();
-                _gameplayPool.unloadObject(genbae.gameObject);
+                controller.Reset();
+                _gameplayPool.unloadObject(controller.gameObject);
             }
             // A fresh dictionary replaces the old one after all controllers are returned to the
             // pool, which avoids modifying the collection during the loop.
@@ -1322,15 +1320,15 @@ namespace Zaltanix.IdleMarket.Market
         /// Adds to a cumulative statistic, creating it when it is missing, then refreshes quest
         /// progress.
         /// </summary>
-        public void AddToStatistic(string statName, double newValue)
+        public void AddToStatistic(string statName, double amount)
         {
             if (!_model.statistics.ContainsKey(statName))
             {
-                _model.statistics.Add(statName, newValue);
+                _model.statistics.Add(statName, amount);
             }
             else
             {
-                _model.statistics[statName] += newValue;
+                _model.statistics[statName] += amount;
             }
 
             _questController.UpdateQuestProgress();

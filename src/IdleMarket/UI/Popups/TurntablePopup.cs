@@ -63,9 +63,9 @@ namespace Zaltanix.IdleMarket.UI.Popups
 
         private void OnEnable()
         {
-            var money = _marketSystem.GetTotalMoneyPerMinite();
-            var double1 = _marketSystem.GetTotalMoneyPerMinite() * 2;
-            var double2 = _marketSystem.GetTotalMoneyPerMinite() * 4;
+            var money = _marketSystem.GetTotalMoneyPerMinute();
+            var double1 = _marketSystem.GetTotalMoneyPerMinute() * 2;
+            var double2 = _marketSystem.GetTotalMoneyPerMinute() * 4;
 
             TurnTableRewards[0] = new[] {1d, money};
             TurnTableRewards[2] = new[] {1d, double1};
