@@ -728,7 +728,7 @@ namespace Zaltanix.IdleMarket.Market
                 RefreshZoneVisuals(zoneKVP.Key);
             }
 
-            if (GetGeneralManagerLevel() >= GeneralManagerMenu.sMaxManagerLever)
+            if (GetGeneralManagerLevel() >= GeneralManagerMenu.sMaxManagerLevel)
             {
                 _view.ShowManagerInOffice();
             }

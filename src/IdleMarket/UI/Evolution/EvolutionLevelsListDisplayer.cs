@@ -72,8 +72,7 @@ namespace Zaltanix.IdleMarket.UI.Evolution
 		{
 			if (nodeIndex >= 0 && nodeIndex < _nodes.Length)
 			{
-				EvolutionLevelsListNodeDisplayer node = _nodes[nodeIndex];
-				node.AsInactive(duration);
+				_nodes[nodeIndex].AsInactive(duration);
 			}
 		}
 		

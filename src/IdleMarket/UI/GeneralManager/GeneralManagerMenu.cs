@@ -17,7 +17,7 @@ namespace Zaltanix.IdleMarket.UI.GeneralManager
 {
 	/// <summary>
 	/// Buys the general manager with gems. The buy area shows until the level reaches
-	/// sMaxManagerLever, and then the obtained area replaces it.
+	/// sMaxManagerLevel, and then the obtained area replaces it.
 	/// </summary>
 	public class GeneralManagerMenu : MarketMenu
 	{
@@ -25,7 +25,7 @@ namespace Zaltanix.IdleMarket.UI.GeneralManager
 		public string InAppSKU;
 
 		private static int sManagerPrice = 100;
-		public static int sMaxManagerLever = 4;
+		public static int sMaxManagerLevel = 4;
 
 		[Header("References")]
 		[SerializeField] private CanvasGroup _headerArea;
@@ -47,7 +47,7 @@ namespace Zaltanix.IdleMarket.UI.GeneralManager
 		[Inject] protected zaltanix.corebase.IGameStaticModel GameStaticModel { get; private set; }
 		[Inject] private MarketGameStaticModel _marketGameStaticModel;
 		[Inject] protected MarketSystem MarketSystem { get; private set; }
-		[Inject] private Zenject.DiContainer _zenject;
+		[Inject] private Zenject.DiContainer _container;
 		
 		[Inject] private PremiumResearchController _researchController;
 		
@@ -55,9 +55,9 @@ namespace Zaltanix.IdleMarket.UI.GeneralManager
 		protected override void InitializeInternal()
 		{
 			//get price from regular source
-			if (NativeInAppSystem.nativeInApps.TryGetValue(InAppSKU, out zaltanix.inapp.NativeInApp nativeinapp))
+			if (NativeInAppSystem.nativeInApps.TryGetValue(InAppSKU, out zaltanix.inapp.NativeInApp nativeInApp))
 			{
-				_priceLabel.text = nativeinapp.price;
+				_priceLabel.text = nativeInApp.price;
 			}
 			else
 			{
@@ -79,7 +79,7 @@ namespace Zaltanix.IdleMarket.UI.GeneralManager
 			// match the current level.
 			int managerLevel = MarketSystem.GetGeneralManagerLevel();
 			
-			if (managerLevel >= sMaxManagerLever)
+			if (managerLevel >= sMaxManagerLevel)
 			{
 				_buyArea.gameObject.SetActive(false);
 				_obtainedArea.gameObject.SetActive(true);
@@ -129,7 +129,7 @@ namespace Zaltanix.IdleMarket.UI.GeneralManager
 				// sManagerPrice with zero time.
 				if (_marketSystem.GetGems() >= sManagerPrice)
 				{
-					CallLevelUpPremium call = _zenject.Resolve<CallLevelUpPremium>();
+					CallLevelUpPremium call = _container.Resolve<CallLevelUpPremium>();
 					call.templateId = "GENERAL_MANAGER";
 					call.time = 0;
 					call.gems = sManagerPrice;

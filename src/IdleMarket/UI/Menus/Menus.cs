@@ -198,8 +198,8 @@ namespace Zaltanix.IdleMarket.UI.Menus
         private void Update()
         {
             List<GeneratorModel> checkouts = _marketSystem.GetModel().zones.Values.Where(z => z.isCheckout).ToList();
-            int shown = checkouts.FindIndex(z => !z.IsBuilt);
-            ZoneRow.Fill(_container, _rows, shown < 0 ? checkouts : checkouts.Take(shown + 1).ToList(), z => _marketSystem.LevelUpGenerator(z.id));
+            int firstUnbuilt = checkouts.FindIndex(z => !z.IsBuilt);
+            ZoneRow.Fill(_container, _rows, firstUnbuilt < 0 ? checkouts : checkouts.Take(firstUnbuilt + 1).ToList(), z => _marketSystem.LevelUpGenerator(z.id));
         }
     }
 
@@ -320,7 +320,7 @@ namespace Zaltanix.IdleMarket.UI.Menus
                 MarketModel model = _marketSystem.GetModel();
                 int now = _serverTime.GetServerTimestamp();
                 model.finishVideoPowerUpTimestamp = Math.Max(now, model.finishVideoPowerUpTimestamp) + _data.video_power_up_time + _research.maxVideoPowerUp;
-                _marketSystem.AddStatistic("REACH_AD");
+                _marketSystem.AddStatistic(QuestConstants.REACH_AD);
             });
         }
 

@@ -38,7 +38,7 @@ namespace Zaltanix.IdleMarket.UI.OfficeManager
 			int clientsPurchasing = CalculateClientsPurchasing();
 			float clientsAttendedByMinute = CalculateClientsAttendedByMinute();
 			float parkingUsage = CalculateParkingUsage();
-			float cashierQueueLenght = CalculateCashierQueueLength();
+			float cashierQueueLength = CalculateCashierQueueLength();
 			float waitTimeInCashier = CalculateWaitTimeInCashier();
 			
 			_clientBenefitLabel.text = clientBenefit.NumToUnitStr();
@@ -60,14 +60,14 @@ namespace Zaltanix.IdleMarket.UI.OfficeManager
 			{
 				_parkingUsageBackground.sprite = _criticalBackground;
 			}
-			_cashierQueueLabel.text = cashierQueueLenght.ToString("0.##");
+			_cashierQueueLabel.text = cashierQueueLength.ToString("0.##");
 			// Thresholds are in people per checkout: under 3 is normal, 3 up to 4 is warning, and
 			// 4 or more is critical.
-			if (cashierQueueLenght < 3f)
+			if (cashierQueueLength < 3f)
 			{
 				_cashierQueueBackground.sprite = _normalBackground;
 			}
-			else if (cashierQueueLenght < 4f)
+			else if (cashierQueueLength < 4f)
 			{
 				_cashierQueueBackground.sprite = _warningBackground;
 			}
@@ -150,8 +150,7 @@ namespace Zaltanix.IdleMarket.UI.OfficeManager
 			{
 				if (zone.isCheckout && zone.IsBuilt)
 				{
-					int peopleCount = zone.queueCheckout.Count;
-					peopleInQueue += peopleCount;
+					peopleInQueue += zone.queueCheckout.Count;
 					cashiers++;
 				}
 			}
@@ -172,8 +171,7 @@ namespace Zaltanix.IdleMarket.UI.OfficeManager
 				{
 					// 60 divided by current production. For example, a production of 20 gives 3
 					// seconds.
-					float time = 1f / (float)zone.GetCurrentProduction() * 60f;
-					waitTime += time;
+					waitTime += 1f / (float)zone.GetCurrentProduction() * 60f;
 					cashiers++;
 				}
 			}

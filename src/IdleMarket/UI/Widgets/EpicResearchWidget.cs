@@ -42,7 +42,7 @@ namespace Zaltanix.IdleMarket.UI.Widgets
         [Inject] private IAssetProvider      _assetProvider;
         [Inject] private MarketGameStaticModel _marketGameStaticModel;
         [Inject(Id = "localplayer")] private MarketGameDynamicModel _marketGameDynamicModel;
-        [Inject] private DiContainer _zenject;
+        [Inject] private DiContainer _container;
         [Inject] private InAppSystem _inAppSystem;    
         [Inject] private ServerTimeController _serverTimeController;
         [Inject] private IAnalyticsProvider _analyticsProvider;
@@ -159,7 +159,7 @@ namespace Zaltanix.IdleMarket.UI.Widgets
                 // Unowned researches are bought from level 0, so prices[0][level] is the price of
                 // the next level.
                 var level = _dynamicModel != null ? _dynamicModel.level : 0;
-                var call = _zenject.Resolve<CallLevelUpPremium>();
+                var call = _container.Resolve<CallLevelUpPremium>();
                 call.templateId = _staticModel.id;
                 call.time = _serverTimeController.Time;
                 // At max level nothing is sent and no popup is shown; the click does nothing.
