@@ -273,7 +273,7 @@ namespace IdleMarket.Tests
                 int gems = _market.GetGems();
                 Tap("WatchVideoButton");
                 Engine.Wait(4);
-                double[] reward = Zaltanix.IdleMarket.UI.Popups.TurntablePopup.TurnTableRewards[(int)_ui.turntablePopup.Get("_GetRewordIndex")];
+                double[] reward = Zaltanix.IdleMarket.UI.Popups.TurntablePopup.TurnTableRewards[(int)_ui.turntablePopup.Get("_rewardIndex")];
                 Assert.Equal(reward[0] == 1 ? money + reward[1] : money, _model.money, 6);
                 Assert.Equal(reward[0] == 2 ? gems + reward[1] : gems, _market.GetGems());
             }

@@ -62,7 +62,7 @@ namespace Zaltanix.IdleMarket.UI.Popups
             {
                 try
                 {
-                    Resolution(idNum);
+                    ValidateIdNumber(idNum);
                 }
                 catch (FormatException)
                 {
@@ -74,7 +74,7 @@ namespace Zaltanix.IdleMarket.UI.Popups
                 mPopupNotice.GetComponent<PopupNotice>().OnShow("身份证验证不通过，原因：身份证位数不够！");
             }
         }
-        private void Resolution(string ID)
+        private void ValidateIdNumber(string ID)
         {
             int n1 = int.Parse(ID.Substring(0, 1)) * 7;
             int n2 = int.Parse(ID.Substring(1, 1)) * 9;
@@ -93,136 +93,136 @@ namespace Zaltanix.IdleMarket.UI.Popups
             int n15 = int.Parse(ID.Substring(14, 1)) * 8;
             int n16 = int.Parse(ID.Substring(15, 1)) * 4;
             int n17 = int.Parse(ID.Substring(16, 1)) * 2;
-            int n18 = n1 + n2 + n3 + n4 + n5 + n6 + n7 + n8 + n9 + n10 + n11 + n12 + n13 + n14 + n15 + n16 + n17;
-            Judge(n18, ID.Substring(17, 1));
+            int weightedSum = n1 + n2 + n3 + n4 + n5 + n6 + n7 + n8 + n9 + n10 + n11 + n12 + n13 + n14 + n15 + n16 + n17;
+            Judge(weightedSum, ID.Substring(17, 1));
         }
         private void Judge(int allNum, string LastNum)
         {
-            bool bol = false;
-            int n18 = allNum % 11;//对11求余数
-            if (n18 == 0)
+            bool isValid = false;
+            int remainder = allNum % 11;//对11求余数
+            if (remainder == 0)
             {
                 if (int.Parse(LastNum) == 1)
                 {
-                    bol = true;
+                    isValid = true;
                 }
                 else
                 {
-                    bol = false;
+                    isValid = false;
                 }
             }
-            if (n18 == 1)
+            if (remainder == 1)
             {
                 if (int.Parse(LastNum) == 0)
                 {
-                    bol = true;
+                    isValid = true;
                 }
                 else
                 {
-                    bol = false;
+                    isValid = false;
                 }
             }
-            if (n18 == 2)
+            if (remainder == 2)
             {
                 Debug.Log("最后一位数是X");
                 if (LastNum.ToLower() != "x")
                 {
-                    bol = false;
+                    isValid = false;
                 }
                 else
                 {
-                    bol = true;
+                    isValid = true;
                 }
             }
-            if (n18 == 3)
+            if (remainder == 3)
             {
                 if (int.Parse(LastNum) == 9)
                 {
-                    bol = true;
+                    isValid = true;
                 }
                 else
                 {
-                    bol = false;
+                    isValid = false;
                 }
             }
-            if (n18 == 4)
+            if (remainder == 4)
             {
                 if (int.Parse(LastNum) == 8)
                 {
-                    bol = true;
+                    isValid = true;
                 }
                 else
                 {
-                    bol = false;
+                    isValid = false;
                 }
             }
-            if (n18 == 5)
+            if (remainder == 5)
             {
                 if (int.Parse(LastNum) == 7)
                 {
-                    bol = true;
+                    isValid = true;
                 }
                 else
                 {
-                    bol = false;
+                    isValid = false;
                 }
             }
-            if (n18 == 6)
+            if (remainder == 6)
             {
                 if (int.Parse(LastNum) == 6)
                 {
-                    bol = true;
+                    isValid = true;
                 }
                 else
                 {
-                    bol = false;
+                    isValid = false;
                 }
             }
-            if (n18 == 7)
+            if (remainder == 7)
             {
                 if (int.Parse(LastNum) == 5)
                 {
-                    bol = true;
+                    isValid = true;
                 }
                 else
                 {
-                    bol = false;
+                    isValid = false;
                 }
             }
-            if (n18 == 8)
+            if (remainder == 8)
             {
                 if (int.Parse(LastNum) == 4)
                 {
-                    bol = true;
+                    isValid = true;
                 }
                 else
                 {
-                    bol = false;
+                    isValid = false;
                 }
             }
-            if (n18 == 9)
+            if (remainder == 9)
             {
                 if (int.Parse(LastNum) == 3)
                 {
-                    bol = true;
+                    isValid = true;
                 }
                 else
                 {
-                    bol = false;
+                    isValid = false;
                 }
             }
-            if (n18 == 10)
+            if (remainder == 10)
             {
                 if (int.Parse(LastNum) == 2)
                 {
-                    bol = true;
+                    isValid = true;
                 }
                 else
                 {
-                    bol = false;
+                    isValid = false;
                 }
             }
-            if (bol == true)
+            if (isValid == true)
             {
                 mPopupNotice.GetComponent<PopupNotice>().OnShow("身份验证成功");
                 this.gameObject.SetActive(false);

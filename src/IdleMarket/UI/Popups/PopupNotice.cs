@@ -8,9 +8,9 @@ namespace Zaltanix.IdleMarket.UI.Popups
     public class PopupNotice : MarketPopup
     {
         public TextMeshProUGUI mNoticeLabel;
-        public void OnShow(string str)
+        public void OnShow(string message)
         {
-            mNoticeLabel.text = str;
+            mNoticeLabel.text = message;
             this.gameObject.SetActive(true);
             this.GetComponent<Animator>().SetTrigger("OnAutoHide");
         }

@@ -19,9 +19,9 @@ namespace Zaltanix.IdleMarket.UI.Popups
         public const string SignDataPrefs = "lastDay";
         public static string SignNumPrefs = "SignNum";
         
-        public delegate void TurnRewardDe();
+        public delegate void TurnRewardHandler();
 
-        public event TurnRewardDe TurnReward;
+        public event TurnRewardHandler TurnReward;
         
         public static double[][] TurnTableRewards = new[]
         {
@@ -64,12 +64,12 @@ namespace Zaltanix.IdleMarket.UI.Popups
         private void OnEnable()
         {
             var money = _marketSystem.GetTotalMoneyPerMinute();
-            var double1 = _marketSystem.GetTotalMoneyPerMinute() * 2;
-            var double2 = _marketSystem.GetTotalMoneyPerMinute() * 4;
+            var doubleMoney = _marketSystem.GetTotalMoneyPerMinute() * 2;
+            var quadrupleMoney = _marketSystem.GetTotalMoneyPerMinute() * 4;
 
             TurnTableRewards[0] = new[] {1d, money};
-            TurnTableRewards[2] = new[] {1d, double1};
-            TurnTableRewards[4] = new[] {1d, double2};
+            TurnTableRewards[2] = new[] {1d, doubleMoney};
+            TurnTableRewards[4] = new[] {1d, quadrupleMoney};
             
             today = DateTime.Now;
             signNum = PlayerPrefs.GetInt(SignNumPrefs, 0);
@@ -138,7 +138,7 @@ namespace Zaltanix.IdleMarket.UI.Popups
                 return;
 
             _turnTable.transform.rotation = new Quaternion(0, 0, 0, 0);
-            _turnTable.DOLocalRotate(new Vector3(0, 0, GetReward()), 3, RotateMode.Fast).SetUpdate(true).OnComplete(() =>
+            _turnTable.DOLocalRotate(new Vector3(0, 0, PickRewardAngle()), 3, RotateMode.Fast).SetUpdate(true).OnComplete(() =>
             {
                 PlayerPrefs.SetString(SignDataPrefs, today.ToString());
                 signNum++;
@@ -148,7 +148,7 @@ namespace Zaltanix.IdleMarket.UI.Popups
                 if(signNum >= 6)
                     WatchVideoButton.gameObject.SetActive(false);
 
-                double[] reward = TurnTableRewards[_GetRewordIndex];
+                double[] reward = TurnTableRewards[_rewardIndex];
                 if (reward[0] == 1)
                 {
                     // The flying money credits the reward when it lands.
@@ -186,22 +186,22 @@ namespace Zaltanix.IdleMarket.UI.Popups
             _uiSystem.Effects.AddMoneyAnimated(money, Vector2.zero);
         }
 
-        int _GetRewordIndex = 0;
+        int _rewardIndex = 0;
 
-        private int GetReward()
+        private int PickRewardAngle()
         {
-            int rd = UnityEngine.Random.Range(0, 100);
+            int roll = UnityEngine.Random.Range(0, 100);
             for (int i = 0; i < 6; i++)
             {
-                if (rd < probability[i])
+                if (roll < probability[i])
                 {
-                    _GetRewordIndex = i;
+                    _rewardIndex = i;
                     return UnityEngine.Random.Range(i * 60 + 10, i * 60 + 50) - 30 - (60 * 24);
                 }
-                rd -= probability[i];
+                roll -= probability[i];
             }
 
-            _GetRewordIndex = 0;
+            _rewardIndex = 0;
             return UnityEngine.Random.Range(10, 50) - 30 - (60 * 24);
         }
     }

@@ -282,8 +282,6 @@ namespace Zaltanix.IdleMarket.UI.Widgets
                     // Fill is level / max_level, so level 3 of 5 gives 0.6. A max_level of 0 gives
                     // NaN or infinity.
                     _slider.value = (float)_dynamicModel.level / (float)_staticModel.max_level;
-                    var level = _dynamicModel.level;
-                    var amount = _staticModel.bonus_per_level;
                     _progressLabel.text = GetProgressValue();
                     _levelValueLabel.text = _dynamicModel.level.ToString();
                 }
@@ -296,12 +294,12 @@ namespace Zaltanix.IdleMarket.UI.Widgets
                 // name, which is empty when the shop is "none".
                 var descId = _staticModel.type + "_DESC";
                 var desc = Language.Get(descId, "RESEARCHES");
-                var str = "";
+                var shopName = "";
                 if (_staticModel.shop != "none")
                 {
-                    str = Language.Get(_staticModel.shop,"SHOPS").ToLower();
+                    shopName = Language.Get(_staticModel.shop,"SHOPS").ToLower();
                 } 
-                _descLabel.text = string.Format(desc,GetDescriptionValue(),str);
+                _descLabel.text = string.Format(desc,GetDescriptionValue(),shopName);
                 _icon.sprite = _assetProvider.ProvideResourceByName<Sprite>(_staticModel.icon);
                 
             }
@@ -463,8 +461,8 @@ namespace Zaltanix.IdleMarket.UI.Widgets
             switch (_staticModel.type)
             {
                 case PremiumResearchStaticModel.eResearchType.MAX_VIDEO_POWER_UP:
-                    var tspm = Math.Floor(amount);
-                    return  "+" + ((int) tspm).ToShortReadableTime(-1, TIME_UNIT.SE, TIME_UNIT.MI);
+                    var seconds = Math.Floor(amount);
+                    return  "+" + ((int) seconds).ToShortReadableTime(-1, TIME_UNIT.SE, TIME_UNIT.MI);
                 case PremiumResearchStaticModel.eResearchType.CLIENTS_SPEED:
                 case PremiumResearchStaticModel.eResearchType.SHOP_SPEED_MULT:
                 case PremiumResearchStaticModel.eResearchType.CASHIER_SPEED_MULT:

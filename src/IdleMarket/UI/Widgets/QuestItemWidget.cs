@@ -183,7 +183,7 @@ namespace Zaltanix.IdleMarket.UI.Widgets
         {
             var task = _questModel.GetParameter();
             if (task.StartsWith("REACHLEVEL_")){
-                OnJumuToLevelUP(task);
+                OnJumpToLevelUp(task);
             } else if (task.StartsWith("BUILD_")) {
                 OnJumpBuild(task);
             } else if (task.StartsWith("ATTENDEDCUSTOMERS_")) {
@@ -288,7 +288,7 @@ namespace Zaltanix.IdleMarket.UI.Widgets
         /// Apart from parking, the generator ID is the text after "REACHLEVEL_". For example,
         /// "REACHLEVEL_FISH" looks up "FISH" and opens its selling point menu.
         /// </summary>
-        public void OnJumuToLevelUP(string param)
+        public void OnJumpToLevelUp(string param)
         {
             switch (param){
             case "REACHLEVEL_PARKING":
