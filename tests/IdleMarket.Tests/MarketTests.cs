@@ -301,7 +301,7 @@ namespace IdleMarket.Tests
             Assert.Equal(600, runtime.maxVideoPowerUp);
             Assert.Equal(1.2f, runtime.rewardVipMultiplier, 4);
             Assert.Equal(2f, runtime.moneyVanMultiplier, 4);
-            Assert.True(runtime.generalManagerAvaiable);
+            Assert.True(runtime.generalManagerAvailable);
             Assert.Equal(3 * 3600, _market.GeneralManagerTime);
 
             Engine.Wait(7);

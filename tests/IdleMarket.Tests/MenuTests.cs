@@ -96,7 +96,7 @@ namespace IdleMarket.Tests
             Assert.Equal("+10%", Text(card, "_progressLabel"));
             Assert.Equal(0.2f, ((UnityEngine.UI.Slider)card.Get("_slider")).value, 4);
             Assert.Equal(new Color(1f, 0.84f, 0f).ToString(), ((TMP_Text)card.Get("_titleLabel")).color.ToString());
-            Assert.Equal(0.1f, _c.Resolve<PremiumResearchRuntimeModel>().probailityTwoPeopleInside, 4);
+            Assert.Equal(0.1f, _c.Resolve<PremiumResearchRuntimeModel>().probabilityTwoPeopleInside, 4);
 
             Tap("evolutionButton");
             Assert.Equal("1/3", Text((Component)_ui.evolutionMenu.Get("_levels"), "_scrollIndexLabel"));

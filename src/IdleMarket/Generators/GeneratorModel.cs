@@ -79,7 +79,7 @@ namespace Zaltanix.IdleMarket.Generators
                 double time = time_to_produce / (1 + research_speed_bonus * researchLevel);
                 if (isCheckout)
                 {
-                    time /= Research.cashierSpeedMutliplier * (1 + value_growth * Math.Max(0, level - 1));
+                    time /= Research.cashierSpeedMultiplier * (1 + value_growth * Math.Max(0, level - 1));
                 }
                 else if (isShop)
                 {

@@ -44,7 +44,7 @@ namespace Zaltanix.IdleMarket.Parking
             if (_nextCar >= 60 / GetProduction())
             {
                 _nextCar = 0;
-                bool twoPeople = Random.Range(0f, 1f) < Model.market.research.probailityTwoPeopleInside;
+                bool twoPeople = Random.Range(0f, 1f) < Model.market.research.probabilityTwoPeopleInside;
                 Market.CreateNormalCarWithPeople(twoPeople ? 2 : 1);
             }
         }

@@ -21,7 +21,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch
         [Inject(Id = "localplayer")] private MarketGameDynamicModel _gameDynamicModel;
         [Inject] private MarketGameStaticModel _gameStaticModel;
         [Inject] private DiContainer _container;
-        private Dictionary<PremiumResearchStaticModel.eResearchType, ApplicatorBase> _researhApplicator;
+        private Dictionary<PremiumResearchStaticModel.eResearchType, ApplicatorBase> _researchApplicators;
 
         /// <summary>
         /// Must run before RefreshAll or RefreshResearch, since both read the applicator map built
@@ -29,7 +29,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch
         /// </summary>
         public void Initialize()
         {
-            _researhApplicator = new Dictionary<PremiumResearchStaticModel.eResearchType, ApplicatorBase>()
+            _researchApplicators = new Dictionary<PremiumResearchStaticModel.eResearchType, ApplicatorBase>()
             {
                 {
                     PremiumResearchStaticModel.eResearchType.FAMILY_MULT,
@@ -87,7 +87,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch
 
             // The applicators are created with new rather than resolved, so their [Inject] fields
             // stay null until this loop runs.
-            foreach (var val in _researhApplicator.Values)
+            foreach (var val in _researchApplicators.Values)
             {
                 _container.Inject(val);
             }
@@ -116,7 +116,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch
             {
                 var dyna = _gameDynamicModel.premiumResearches[dynamicId];
                 var stat = _gameStaticModel.GetResearch(dyna.templateId);
-                if (stat != null && _researhApplicator.TryGetValue(stat.type, out var applicator))
+                if (stat != null && _researchApplicators.TryGetValue(stat.type, out var applicator))
                 {
                     applicator.Apply(dyna, stat);
                 }
@@ -141,9 +141,9 @@ namespace Zaltanix.IdleMarket.PremiumResearch
     /// </summary>
     public class PremiumResearchRuntimeModel
     {
-        public float probailityTwoPeopleInside = 0f;
+        public float probabilityTwoPeopleInside = 0f;
         public float peopleSpeedMultiplier = 1f;
-        public double cashierSpeedMutliplier = 1f;
+        public double cashierSpeedMultiplier = 1f;
         public float cashierCostMultiplier = 1f;
         public float salaryReduction = 1f;
         public float evolutionMultiplier = 1f;
@@ -175,7 +175,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch
         }
 
         public int maxVideoPowerUp = 0;
-        public bool generalManagerAvaiable = false;
+        public bool generalManagerAvailable = false;
         public bool qualitySeal = false;
     }
 }

@@ -52,7 +52,7 @@ namespace Zaltanix.IdleMarket.Quests
             RefreshQuests();
 
             // Si no tenemos quest actual, avanzar a la primera disponible
-            if (_marketModel.currentQuest.currentQuestId == "-1")
+            if (_marketModel.currentQuest.currentQuestId == CurrentQuestModel.NO_QUEST)
             {
                 NextQuest();
                 return;
@@ -438,8 +438,7 @@ namespace Zaltanix.IdleMarket.Quests
                     var qs = _gameStaticModel.GetQuest(pair.Value.template_id);
                     if (qs != null)
                     {
-                        var qd = pair.Value;
-                        q = new Quest(qs, qd);
+                        q = new Quest(qs, pair.Value);
                         _questsWarehouse.Register(pair.Key, q);
                     }
                 }

@@ -10,7 +10,7 @@ namespace Zaltanix.IdleMarket.Utils
     public class InitializeAnalytics : MonoBehaviour
     {
         [Inject]
-        private void OnInject(IAnalyticsProvider _analyticsController) =>
-            _analyticsController.Initialize();
+        private void OnInject(IAnalyticsProvider analyticsProvider) =>
+            analyticsProvider.Initialize();
     }
 }

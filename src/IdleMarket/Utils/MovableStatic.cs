@@ -71,9 +71,9 @@ namespace Zaltanix.IdleMarket.Utils
             for (int i = 0; i < transform.childCount; i++)
             {
                 Transform child = transform.GetChild(i);
-                if (_cachedState.TryGetValue(child.name, out bool enabled))
+                if (_cachedState.TryGetValue(child.name, out bool wasActive))
                 {
-                    child.gameObject.SetActive(enabled);
+                    child.gameObject.SetActive(wasActive);
                 }
             }
 

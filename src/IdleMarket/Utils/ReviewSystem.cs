@@ -56,7 +56,7 @@ namespace Zaltanix.IdleMarket.Utils
             UISystem = uiSystem;
             MessageBus = messageBus;
             TutorialSystem = tutorialSystem;
-            MessageBus.Subscribe<ShopBuildEvent>(OnGeneratorLeveledUp);
+            MessageBus.Subscribe<ShopBuildEvent>(OnShopBuildEvent);
         }
         
         public void AskForReview(Action onFinished = null)
@@ -84,7 +84,7 @@ namespace Zaltanix.IdleMarket.Utils
         /// Reached for every ShopBuildEvent. It asks nothing while the flag is off or a tutorial is
         /// running.
         /// </summary>
-        private void OnGeneratorLeveledUp(IMessageBusEvent eventData)
+        private void OnShopBuildEvent(IMessageBusEvent eventData)
         {
             if (!HasToAskForReviewOnShopBuild || TutorialSystem.IsAnyTutorialRunning)
             {

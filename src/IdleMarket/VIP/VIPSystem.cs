@@ -265,8 +265,7 @@ namespace Zaltanix.IdleMarket.VIP
 
         public void ForceParkVIPCars()
         {
-            var cars = _cars.Values;
-            foreach(var car in cars)
+            foreach(var car in _cars.Values)
             {
                 car.ForcePark();
             }

@@ -7,7 +7,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
         public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
         {
             // The multiplier rises with level: level 4 with bonus 0.1 gives 1.4.
-            _model.cashierSpeedMutliplier = 1d + (dynamicModel.level * staticModel.bonus_per_level);
+            _model.cashierSpeedMultiplier = 1d + (dynamicModel.level * staticModel.bonus_per_level);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
         public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
         {
             // A probability built up from zero: level 3 with bonus 0.1 gives 0.3.
-            _model.probailityTwoPeopleInside = staticModel.bonus_per_level * dynamicModel.level;
+            _model.probabilityTwoPeopleInside = staticModel.bonus_per_level * dynamicModel.level;
         }
     }
 }

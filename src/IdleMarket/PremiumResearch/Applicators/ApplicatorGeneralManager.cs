@@ -7,7 +7,7 @@ namespace Zaltanix.IdleMarket.PremiumResearch.Applicators
         public override void Apply(PremiumResearchDynamicModel dynamicModel, PremiumResearchStaticModel staticModel)
         {
             // A feature switch: any level turns it on, and nothing here turns it off.
-            _model.generalManagerAvaiable = true;
+            _model.generalManagerAvailable = true;
         }
     }
 }
