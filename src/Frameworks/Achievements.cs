@@ -8,7 +8,7 @@ namespace Zaltanix.Frameworks.Achievements.Model
     /// <summary>Maps a game achievement name to the platform's id; "" when unknown.</summary>
     public interface IAchievementsContainer
     {
-        string GetAchivementNativeId(string name);
+        string GetAchievementNativeId(string name);
     }
 }
 
@@ -42,7 +42,7 @@ namespace Zaltanix.Frameworks.Achievements.Systems
                 return;
             }
             PlayerPrefs.SetInt("ACHIEVEMENT_" + id, 1);
-            string nativeId = _container.GetAchivementNativeId(id);
+            string nativeId = _container.GetAchievementNativeId(id);
             if (string.IsNullOrEmpty(nativeId))
             {
                 Debug.Log($"#Achievements# {id} has no platform id");

@@ -38,7 +38,7 @@ namespace IdleMarket.Tests
         public void AchievementsReportARepeatedUnlockOnceAndNoneWithoutAPlatformId()
         {
             DiContainer c = LoadScene(typeof(DiAchievementSystemInstallerExampe));
-            Assert.Equal("", c.Resolve<IAchievementsContainer>().GetAchivementNativeId("PARKING"));
+            Assert.Equal("", c.Resolve<IAchievementsContainer>().GetAchievementNativeId("PARKING"));
 
             var achievements = c.Resolve<IAchievementSystem>();
             achievements.Unlock("BAKERY");

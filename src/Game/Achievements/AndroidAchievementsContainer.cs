@@ -8,7 +8,7 @@ namespace zaltanix.game.Achievements
     /// </summary>
     public class AndroidAchievementsContainer : IAchievementsContainer
     {
-        public string GetAchivementNativeId(string name)
+        public string GetAchievementNativeId(string name)
         {
             // Names are matched exactly and case-sensitive; a new achievement needs its own case
             // here or it resolves to empty.

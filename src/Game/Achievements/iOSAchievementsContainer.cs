@@ -8,7 +8,7 @@ namespace zaltanix.game.Achievements
     /// </summary>
     public class iOSAchievementsContainer : IAchievementsContainer
     {
-        public string GetAchivementNativeId(string name)
+        public string GetAchievementNativeId(string name)
         {
             // Uses a different key scheme from the Android names, so the Android names all return
             // empty here.

@@ -4,7 +4,7 @@ using Zenject;
 namespace Zaltanix.Game.Installers
 {
 	/// <summary>
-	/// Binds one dispatcher as itself and as its Initialize and Tick hooks.
+	/// Binds the dispatcher as itself and as its Initialize and Tick hooks.
 	/// </summary>
 	public class DIBuildingsEventsDispatcher : MonoInstaller
 	{

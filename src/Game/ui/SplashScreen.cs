@@ -64,7 +64,7 @@ namespace zaltanix.game.ui
         /// <summary>
         /// True until OnUserAgree stores the player's agreement under "display".
         /// </summary>
-        public bool IsShowPrivicy()
+        public bool IsShowPrivacy()
         {
             return PlayerPrefs.GetInt("display", 0) == 0;
         }
@@ -96,7 +96,7 @@ namespace zaltanix.game.ui
             // here.
             _channel = _videoSystem.GetChannel();
 
-            if (!IsShowPrivicy() && !IsShowFCM())
+            if (!IsShowPrivacy() && !IsShowFCM())
                 OnInAnimationStart();
         }
 
@@ -109,7 +109,7 @@ namespace zaltanix.game.ui
             OnInAnimationStart();
             RefreshUserInfo();
 
-            if (!IsShowPrivicy() && !IsShowFCM())
+            if (!IsShowPrivacy() && !IsShowFCM())
             {
                 // The screen is marked as shown before EnterScene, the same order used on every
                 // entry path.
@@ -122,7 +122,7 @@ namespace zaltanix.game.ui
 
         public void OnEnterButtonClick()
         {
-            if (!IsShowPrivicy() && !IsShowFCM())
+            if (!IsShowPrivacy() && !IsShowFCM())
             {
                 _kernel.MarksLoadingScreenAsShown();
                 _kernel.EnterScene(_sceneModel, this);
@@ -155,7 +155,7 @@ namespace zaltanix.game.ui
 
         public void OnUserAgree()
         {
-            // Stored under "display", which IsShowPrivicy reads on later launches.
+            // Stored under "display", which IsShowPrivacy reads on later launches.
             PlayerPrefs.SetInt("display", 1);
 
             // When consent is still needed the policy popup stays open and the scene is not

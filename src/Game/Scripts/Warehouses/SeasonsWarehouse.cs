@@ -11,13 +11,13 @@ namespace Zaltanix.Game.Scripts.Warehouses
 	public class SeasonsWarehouse : DataWarehouse<ISeason>
 	{
 		[Inject]
-		private IWarehouse<ISeasonReward> _seasonsWarehouse;
+		private IWarehouse<ISeasonReward> _rewardsWarehouse;
 
 		protected override bool ResolveReferences(ISeason model)
 		{
 			// Matches by substring, so an empty prefix matches every reward; HasReward stops
 			// duplicates on repeat runs.
-			foreach (var reward in _seasonsWarehouse)
+			foreach (var reward in _rewardsWarehouse)
 			{
 				if (reward.Id.Contains(model.PrizesPrefix) && !model.HasReward(reward))
 				{
