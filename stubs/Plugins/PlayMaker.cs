@@ -10,11 +10,11 @@ namespace HutongGames.PlayMaker
     public class PlayMakerFSM : MonoBehaviour
     {
         /// <summary>The actions of the start state, set in the scene.</summary>
-        public List<FsmStateAction> startState = new List<FsmStateAction>();
+        public List<FsmStateAction> startStateActions = new List<FsmStateAction>();
 
         private void Start()
         {
-            foreach (FsmStateAction action in startState)
+            foreach (FsmStateAction action in startStateActions)
             {
                 action.Owner = gameObject;
                 action.OnEnter();

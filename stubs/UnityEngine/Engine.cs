@@ -1,8 +1,8 @@
 // Stand-in for the Unity player loop: sends the script messages (Awake, OnEnable, Start, Update,
 // LateUpdate, OnGUI, OnDisable, OnDestroy) by reflection, runs coroutines, clones hierarchies for
 // Instantiate and destroys at frame end. Not part of Unity's API: the host (example/, tests) calls
-// RunFrame to run a frame, Look to print what is on screen, Tap/Type for the player's hands, and
-// Reset between runs.
+// RunFrame to run a frame, Look to describe what is on screen, Tap/TypeText for the player's
+// hands, and Reset between runs.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -84,7 +84,7 @@ namespace UnityEngine
         /// <summary>What the renderer's stand-in prints beside the object's name (Engine.Look).</summary>
         internal virtual string Describe() => null;
 
-        /// <summary>Takes the text the player types into this label (Engine.Type).</summary>
+        /// <summary>Takes the text the player types into this label (Engine.TypeText).</summary>
         internal virtual bool TakeText(string text) => false;
     }
 

@@ -181,8 +181,9 @@ namespace UnityEngine
 
     /// <summary>
     /// Loads from the Resources folder copied beside the program: a .prefab file is an empty
-    /// GameObject asset, an image a Sprite, any other file a TextAsset. Assets the host adds in code
-    /// (Add) come first. Each path is loaded once and shared, as in Unity.
+    /// GameObject asset, an image a Sprite, a sound an AudioClip, any other file a TextAsset.
+    /// Assets the host adds in code (Add) come first. Each path is loaded once and shared, as in
+    /// Unity.
     /// </summary>
     public static class Resources
     {

@@ -400,13 +400,13 @@ namespace IdleMarket.Tests
 
             var tutorials = _c.Resolve<TutorialSystem>();
             var step = new CompleteTutorialStep { Tutorial = ETutorial.Welcome, Step = new FsmInt { Value = 3 } };
-            new GameObject("WelcomeStep").AddComponent<PlayMakerFSM>().startState.Add(step);
+            new GameObject("WelcomeStep").AddComponent<PlayMakerFSM>().startStateActions.Add(step);
             Engine.RunFrame(0.1f);
             Assert.True(step.Finished && tutorials.IsAnyTutorialRunning && tutorials.IsInputLocked);
             Assert.Equal(3, tutorials.Progress["Welcome"]);
 
             var finish = new FinishTutorial { Tutorial = ETutorial.Welcome };
-            new GameObject("WelcomeEnd").AddComponent<PlayMakerFSM>().startState.Add(finish);
+            new GameObject("WelcomeEnd").AddComponent<PlayMakerFSM>().startStateActions.Add(finish);
             Engine.RunFrame(0.1f);
             Assert.True(finish.Finished && tutorials.IsCompleted(ETutorial.Welcome) && tutorials.IsCompleted(ETutorial.MoneyVans));
             Assert.False(tutorials.IsAnyTutorialRunning || tutorials.IsInputLocked);
