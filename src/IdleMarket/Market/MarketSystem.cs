@@ -1047,7 +1047,7 @@ namespace Zaltanix.IdleMarket.Market
         }
 
         /// <summary>
-        /// Places up to clientsToPlace customers onto idle shop employees, then, if allowed, parks
+        /// Places up to clientsToPlace customers onto busy shop employees, then, if allowed, parks
         /// new cars and routes their people. moneyEarned is reduced by the value those people
         /// carry, so the money is not counted twice.
         /// </summary>
